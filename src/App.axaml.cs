@@ -8,6 +8,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
+using ImdSharp;
 
 using FenraLia.Models;
 using FenraLia.Utilities;

@@ -1,4 +1,4 @@
-using Avalonia.Common.Licensor;
+using static Avalonia.Common.Licensor;
 using System.Runtime.InteropServices;
 using Avalonia.Controls.ApplicationLifetimes;
 using FenraLia.ViewModels;

@@ -393,6 +393,12 @@ public class MonitoredBand : INotifyPropertyChanged
     // size of display buffer
     public static int COLS_AMPLITUDES = 100;
 
+    public MonitoredBand()
+    {
+        (_aboveThresholdPoints, _belowThresholdPoints) = (new ObservableCollection<int?>(), new ObservableCollection<int?>());
+        (AmplitudeHistorySeries, XAxes, YAxes) = AmplitudeHistory.Create(_aboveThresholdPoints, _belowThresholdPoints, COLS_AMPLITUDES);
+    }
+
     // buffer for amplitudes above threshold
     private readonly ObservableCollection<int?> _aboveThresholdPoints;
 
@@ -543,6 +549,12 @@ public class MonitoredFrequency : INotifyPropertyChanged
     // size of display buffer
     public static int COLS_AMPLITUDES = 100;
 
+    public MonitoredFrequency()
+    {
+        (_aboveThresholdPoints, _belowThresholdPoints) = (new ObservableCollection<int?>(), new ObservableCollection<int?>());
+        (AmplitudeHistorySeries, XAxes, YAxes) = AmplitudeHistory.Create(_aboveThresholdPoints, _belowThresholdPoints, COLS_AMPLITUDES);
+    }
+
     // buffer for amplitudes above threshold
     private readonly ObservableCollection<int?> _aboveThresholdPoints;
 
@@ -688,6 +700,12 @@ public class SmartFrequency : INotifyPropertyChanged
 {
     // size of display buffer
     public static int COLS_AMPLITUDES = 100;
+
+    public SmartFrequency()
+    {
+        (_aboveThresholdPoints, _belowThresholdPoints) = (new ObservableCollection<int?>(), new ObservableCollection<int?>());
+        (AmplitudeHistorySeries, XAxes, YAxes) = AmplitudeHistory.Create(_aboveThresholdPoints, _belowThresholdPoints, COLS_AMPLITUDES);
+    }
 
     // buffer for amplitudes above threshold
     private readonly ObservableCollection<int?> _aboveThresholdPoints;

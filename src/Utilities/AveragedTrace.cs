@@ -15,6 +15,7 @@ using Avalonia.Media;
 using LiveChartsCore.SkiaSharpView.Avalonia;
 using Avalonia.Controls.Documents;
 
+using Chart = FenraLia.Models.Chart;
 namespace FenraLia.Utilities
 {
     public class AveragedTrace
@@ -105,7 +106,7 @@ namespace FenraLia.Utilities
                         // SecondaryValue is the X value (frequency) shown with two decimals,
                         // PrimaryValue the Y value (amplitude) with none, so a point reads like
                         // "146.52, -87".
-                        series.TooltipLabelFormatter = (chartPoint) => chartPoint.SecondaryValue.ToString("F2") + ", " + chartPoint.PrimaryValue.ToString("F0");
+                        series.YToolTipLabelFormatter = (chartPoint) => chartPoint.Coordinate.SecondaryValue.ToString("F2") + ", " + chartPoint.Coordinate.PrimaryValue.ToString("F0");
                     }
                 }
                 catch (Exception x)

@@ -196,7 +196,7 @@ public class DeltaTrace
             newSeries2.Stroke = new SolidColorPaint(new SKColor(150, 150, 150, 80)) { StrokeThickness = 1 };
 
             // ref
-            newSeries2.TooltipLabelFormatter =
+            newSeries2.YToolTipLabelFormatter =
             (chartPoint) =>
             {
                 return "";
@@ -324,7 +324,7 @@ public class DeltaTrace
                 newSeries2.Stroke = new SolidColorPaint(new SKColor(150, 150, 150, 80)) { StrokeThickness = 1 };
 
                 // ref
-                newSeries2.TooltipLabelFormatter =
+                newSeries2.YToolTipLabelFormatter =
                 (chartPoint) =>
                 {
                     return "";
@@ -373,10 +373,10 @@ public class DeltaTrace
                 newSeries3.GeometryStroke = null;
                 newSeries3.Stroke = new SolidColorPaint(SKColors.Lime) { StrokeThickness = 1 };
 
-                newSeries3.TooltipLabelFormatter =
+                newSeries3.YToolTipLabelFormatter =
                 (chartPoint) =>
                 {
-                    return chartPoint.SecondaryValue.ToString("F2") + ", " + chartPoint.PrimaryValue.ToString("F0");
+                    return chartPoint.Coordinate.SecondaryValue.ToString("F2") + ", " + chartPoint.Coordinate.PrimaryValue.ToString("F0");
                 };
 
 
@@ -455,7 +455,7 @@ public class DeltaTrace
                 newSeries4.Stroke = new SolidColorPaint(SKColors.Lime) { StrokeThickness = 1 };
 
 
-                newSeries4.TooltipLabelFormatter =
+                newSeries4.YToolTipLabelFormatter =
                 (chartPoint) =>
                 {
                     return "";
@@ -529,7 +529,7 @@ public class DeltaTrace
                 newSeries5.Stroke = new SolidColorPaint(SKColors.IndianRed) { StrokeThickness = 1 };
 
 
-                newSeries5.TooltipLabelFormatter =
+                newSeries5.YToolTipLabelFormatter =
                 (chartPoint) =>
                 {
                     return "";

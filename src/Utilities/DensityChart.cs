@@ -10,15 +10,14 @@ using Point = LiveChartsCore.Defaults.WeightedPoint;
 using static FenraLia.Utilities.Support;
 using FenraLia.Models;
 using LiveChartsCore.Kernel.Sketches;
-using FenraLia.Comm;
 using FenraLia.Utilities;
 using Avalonia.Controls.Shapes;
 using FenraLia.RTLSDRUtils;
-using static FenraLia.Models.Definitions;
 using LiveChartsCore.SkiaSharpView.Drawing;
-using static FenraLia.Resources;
 using Avalonia.Media;
 
+using LiveChartsCore.Drawing;
+using Chart = FenraLia.Models.Chart;
 namespace FenraLia.Utilities
 
 
@@ -599,9 +598,9 @@ namespace FenraLia.Utilities
 
                     // The secondary value is the frequency, shown with 2 decimals. The primary
                     // value is the amplitude, shown as a whole number.
-                    lines.TooltipLabelFormatter =
+                    lines.YToolTipLabelFormatter =
                         (chartPoint) =>
-                            $"{chartPoint.SecondaryValue.ToString("F2")}, {chartPoint.PrimaryValue.ToString("F0")}";
+                            $"{chartPoint.Coordinate.SecondaryValue.ToString("F2")}, {chartPoint.Coordinate.PrimaryValue.ToString("F0")}";
                 }
                 catch (Exception ex)
                 {

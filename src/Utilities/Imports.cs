@@ -4,7 +4,6 @@ using Avalonia.Controls;
 using Avalonia.Input.Platform;
 using MessageBox.Avalonia;
 using MessageBox.Avalonia.DTO;
-using MessageBox.Avalonia.Models;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -927,7 +926,7 @@ namespace FenraLia.Utilities
             {
                 // The same heading and list shown in the box are copied, so the clipboard text
                 // matches what the user saw.
-                await AvaloniaLocator.Current.GetService<IClipboard>().SetTextAsync("Smart Frequency Set" + Environment.NewLine + Environment.NewLine + strMessage);
+                await TopLevel.GetTopLevel(AppData.m_MainWindow).Clipboard.SetTextAsync("Smart Frequency Set" + Environment.NewLine + Environment.NewLine + strMessage);
             }
         }
 

@@ -199,8 +199,8 @@ namespace FenraLia.Utilities
 
                             // The tooltip shows frequency with two decimals and strength as a
                             // whole number, for example "433.92, -87".
-                            loSpectrumTrace.TooltipLabelFormatter =
-                                (chartPoint) => chartPoint.SecondaryValue.ToString("F2") + ", " + chartPoint.PrimaryValue.ToString("F0");
+                            loSpectrumTrace.YToolTipLabelFormatter =
+                                (chartPoint) => chartPoint.Coordinate.SecondaryValue.ToString("F2") + ", " + chartPoint.Coordinate.PrimaryValue.ToString("F0");
 
                         }
 

@@ -597,6 +597,12 @@ namespace FenraLia.Utilities
         /// Result holder that starts false. Dispose is empty, so a using block only scopes a Foo
         /// and never invalidates it.
         /// </summary>
+        public static class CheckRegistrationStatus
+        {
+            /// <summary>Beside -1 pending, 0 failed and 1 registered.</summary>
+            public const int TRIAL = 2;
+        }
+
         public sealed class Foo : IDisposable
         {
             public bool Result;

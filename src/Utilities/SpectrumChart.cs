@@ -18,6 +18,7 @@ using FenraLia.Models;
 using FenraLia.RTLSDRUtils;
 using FenraLia.Views;
 
+using Chart = FenraLia.Models.Chart;
 namespace FenraLia.Utilities;
 
 public class SpectrumChart
@@ -101,7 +102,7 @@ public class SpectrumChart
                     note2 = "--MaxHold--";
                 }
 
-                List<ChartElement<SkiaSharpDrawingContext>> chElements = new List<ChartElement<SkiaSharpDrawingContext>>()
+                List<ChartElement> chElements = new List<ChartElement>()
                 {
                     new LabelVisual
                     {
@@ -152,8 +153,8 @@ public class SpectrumChart
                         };
                         // Tooltip reads frequency to two decimals, then amplitude rounded to whole
                         // dB, e.g. "433.92, -61".
-                        ongoingSubscansTrace.TooltipLabelFormatter = (chartPoint) =>
-                            chartPoint.SecondaryValue.ToString("F2") + ", " + chartPoint.PrimaryValue.ToString("F0");
+                        ongoingSubscansTrace.YToolTipLabelFormatter = (chartPoint) =>
+                            chartPoint.Coordinate.SecondaryValue.ToString("F2") + ", " + chartPoint.Coordinate.PrimaryValue.ToString("F0");
                     }
                 }
             }
@@ -188,8 +189,8 @@ public class SpectrumChart
                     {
                         StrokeThickness = 1f
                     };
-                    lastTrace.TooltipLabelFormatter = (chartPoint) =>
-                        chartPoint.SecondaryValue.ToString("F2") + ", " + chartPoint.PrimaryValue.ToString("F0");
+                    lastTrace.YToolTipLabelFormatter = (chartPoint) =>
+                        chartPoint.Coordinate.SecondaryValue.ToString("F2") + ", " + chartPoint.Coordinate.PrimaryValue.ToString("F0");
 
                 }
             }
@@ -239,8 +240,8 @@ public class SpectrumChart
                     {
                         StrokeThickness = 1f
                     };
-                    averageTrace.TooltipLabelFormatter = (chartPoint) =>
-                        chartPoint.SecondaryValue.ToString("F2") + ", " + chartPoint.PrimaryValue.ToString("F0");
+                    averageTrace.YToolTipLabelFormatter = (chartPoint) =>
+                        chartPoint.Coordinate.SecondaryValue.ToString("F2") + ", " + chartPoint.Coordinate.PrimaryValue.ToString("F0");
                 }
             }
             catch (Exception except)
@@ -281,8 +282,8 @@ public class SpectrumChart
                     {
                         StrokeThickness = 1f
                     };
-                    maxholdTrace.TooltipLabelFormatter = (chartPoint) =>
-                        chartPoint.SecondaryValue.ToString("F2") + ", " + chartPoint.PrimaryValue.ToString("F0");
+                    maxholdTrace.YToolTipLabelFormatter = (chartPoint) =>
+                        chartPoint.Coordinate.SecondaryValue.ToString("F2") + ", " + chartPoint.Coordinate.PrimaryValue.ToString("F0");
                 }
             }
             catch (Exception except)
@@ -374,9 +375,9 @@ public class SpectrumChart
                             {
                                 StrokeThickness = 0.5f // cuts this drawing by 50%, plus looks better combined with subscans 3/29/23
                             };
-                            accumTrace.TooltipLabelFormatter = delegate (ChartPoint<ObservablePoint, BezierPoint<CircleGeometry>, LabelGeometry> chartPoint)
+                            accumTrace.YToolTipLabelFormatter = delegate (ChartPoint<ObservablePoint, CircleGeometry, LabelGeometry> chartPoint)
                             {
-                                return chartPoint.SecondaryValue.ToString("F2") + ", " + chartPoint.PrimaryValue.ToString("F0");
+                                return chartPoint.Coordinate.SecondaryValue.ToString("F2") + ", " + chartPoint.Coordinate.PrimaryValue.ToString("F0");
                             };
                         }
                     }

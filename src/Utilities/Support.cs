@@ -29,6 +29,7 @@ using LiveChartsCore;   // ISeries
 using LiveChartsCore.SkiaSharpView;
 using LiveChartsCore.SkiaSharpView.Painting;
 
+using Chart = FenraLia.Models.Chart;
 namespace FenraLia.Utilities;
 
 public class Support

@@ -23,9 +23,9 @@ using LiveChartsCore.SkiaSharpView.Painting.Effects;
 
 using SkiaSharp;
 
-using FenraLia.DSP;
 using FenraLia.Models;
 
+using Chart = FenraLia.Models.Chart;
 namespace FenraLia.Utilities
 {
     public class ThresholdChart
@@ -176,7 +176,7 @@ namespace FenraLia.Utilities
                     // SecondaryValue is the frequency (X) and PrimaryValue the strength (Y), so
                     // the tooltip reads as frequency to two decimals, then dB as a whole number,
                     // e.g. "145.25, -63".
-                    lineSeriesCondensedCurrent.TooltipLabelFormatter = chartPoint => chartPoint.SecondaryValue.ToString("F2") + ", " + chartPoint.PrimaryValue.ToString("F0");
+                    lineSeriesCondensedCurrent.YToolTipLabelFormatter = chartPoint => chartPoint.Coordinate.SecondaryValue.ToString("F2") + ", " + chartPoint.Coordinate.PrimaryValue.ToString("F0");
 
                 }
                 catch (Exception ex)
@@ -221,7 +221,7 @@ namespace FenraLia.Utilities
                     lineSeriesCondensedAveraged.GeometryStroke = null;
                     lineSeriesCondensedAveraged.Stroke = new SolidColorPaint(new SKColor(250, 250, 250, 80))
                     { StrokeThickness = 1 };
-                    lineSeriesCondensedAveraged.TooltipLabelFormatter = chartPoint => chartPoint.SecondaryValue.ToString("F2") + ", " + chartPoint.PrimaryValue.ToString("F0");
+                    lineSeriesCondensedAveraged.YToolTipLabelFormatter = chartPoint => chartPoint.Coordinate.SecondaryValue.ToString("F2") + ", " + chartPoint.Coordinate.PrimaryValue.ToString("F0");
                 }
                 catch (Exception ex)
                 {

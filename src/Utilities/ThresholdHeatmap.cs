@@ -14,6 +14,7 @@ using LiveChartsCore.SkiaSharpView;
 
 using FenraLia.RTLSDRUtils;
 
+using Chart = FenraLia.Models.Chart;
 namespace FenraLia.Utilities
 {
     /// <summary>

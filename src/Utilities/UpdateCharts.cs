@@ -36,19 +36,19 @@ namespace FenraLia.Utilities
                     var control = MainViewModel._ourControlPanel.Find<NumericUpDown>("NumStartFreq");
                     if (control is not null)
                     {
-                        MainViewModel._ourMainWindow.LayoutManager.InvalidateMeasure(control);
+                        control.InvalidateMeasure();
                     }
 
                     control = MainViewModel._ourControlPanel.Find<NumericUpDown>("NumStopFreq");
                     if (control is not null)
                     {
-                        MainViewModel._ourMainWindow.LayoutManager.InvalidateMeasure(control);
+                        control.InvalidateMeasure();
                     }
 
                     control = MainViewModel._ourControlPanel.Find<NumericUpDown>("NumThreshold");
                     if (control is not null)
                     {
-                        MainViewModel._ourMainWindow.LayoutManager.InvalidateMeasure(control);
+                        control.InvalidateMeasure();
                     }
 
                     // By changing the can resize property, we're allowing windows to render.

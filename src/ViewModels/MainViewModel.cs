@@ -29,7 +29,7 @@ namespace FenraLia.ViewModels
         public ControlPanelViewModel OurControlPanelViewModel { get; }
 
         public static Window _ourMainWindow { get; set; } = null;
-        public static UserControl _ourControlPanel { get; set; } = null;
+        public static ControlPanel _ourControlPanel { get; set; } = null;
         public static UserControl _ourMonitoredListBox { get; set; } = null;
 
         public static ItemsControl _ourListBox { get; set; } = null;

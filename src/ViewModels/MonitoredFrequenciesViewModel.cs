@@ -16,7 +16,6 @@ using ImdSharp;
 using MessageBox.Avalonia;
 
 using FenraLia.Models;
-using FenraLia.Themes;
 using FenraLia.Utilities;
 
 namespace FenraLia.ViewModels

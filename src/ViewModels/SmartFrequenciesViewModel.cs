@@ -53,7 +53,7 @@ public class SmartFrequenciesViewModel : INotifyPropertyChanged
         {
             // The count is read once; if the list shrinks during the loop the indexer throws and
             // the catch reports it.
-            for (var e = SmartFrequencies.Count
+            for (int e = SmartFrequencies.Count
                  , x = 0
                  ; x < e
                  ; x++)

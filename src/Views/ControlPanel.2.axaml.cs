@@ -98,7 +98,7 @@ public partial class ControlPanel : UserControl
                 try
                 {
                     string sMessage = "";
-                    ComposeFrequencySetMessage(ref sMessage);
+                    ComposeFrequencySetMessage(out sMessage);
                     DisplaySmartFrequencySet(sMessage);
                 }
                 catch (Exception ex) { Support.MyException(Support.__FILE__(), Support.__LINE__(), ex.Message); }

@@ -17,6 +17,11 @@ namespace FenraLia.Views;
 
 public partial class ControlPanel : UserControl
 {
+    private void InitializeComponent()
+    {
+        Populate(null, this);
+    }
+
     internal static void Populate(IServiceProvider serviceProvider, ControlPanel panel)
     {
         // When no service provider or URI context is available, baseUri is null and "Roboto" is
@@ -89,7 +94,7 @@ public partial class ControlPanel : UserControl
             // when the caption is not bound.
             if (captionBoundToMaxHold)
             {
-                caption_.Bind(Visual.IsVisibleProperty, new Binding("MaxHoldVisible"));
+                caption_.Bind(Visual.IsVisibleProperty, new Binding("IsSpectrumAnalysisMode"));
             }
             else if (!captionVisible)
             {
@@ -110,7 +115,7 @@ public partial class ControlPanel : UserControl
             numeric.Bind(NumericUpDown.ValueProperty, new Binding(valuePath));
             // The leading "!" negates the bound value, so the field is editable only while
             // IsUIEnabledInverse is false.
-            numeric.Bind(InputElement.IsEnabledProperty, new Binding("!IsUIEnabledInverse"));
+            numeric.Bind(InputElement.IsEnabledProperty, new Binding("IsStartStopInputEnabled"));
             return numeric;
         }
 
@@ -173,30 +178,30 @@ public partial class ControlPanel : UserControl
             Content = "Show MaxHold Trace"
         }, "chkMaxhold");
         chkMaxhold.Classes.Add("stringency");
-        chkMaxhold.Bind(Visual.IsVisibleProperty, new Binding("MaxHoldVisible"));
+        chkMaxhold.Bind(Visual.IsVisibleProperty, new Binding("IsSpectrumAnalysisMode"));
         // This uses the same negated binding as the numeric fields, so the checkbox locks together
         // with them.
-        chkMaxhold.Bind(InputElement.IsEnabledProperty, new Binding("!IsUIEnabledInverse"));
-        chkMaxhold.Bind(ToggleButton.IsCheckedProperty, new Binding("HoldIsVisible"));
+        chkMaxhold.Bind(InputElement.IsEnabledProperty, new Binding("IsStartStopInputEnabled"));
+        chkMaxhold.Bind(ToggleButton.IsCheckedProperty, new Binding("IsMaxholdChecked"));
         mainPanel.Children.Add(new StackPanel { Spacing = 1, Children = { chkMaxhold } });
 
-        var numStartFreq = Numeric("NumStartFreq", "SweepStartFrequencyValue");
+        var numStartFreq = Numeric("NumStartFreq", "StartFreqMHz");
         // Only the lower bound is set on the start field, and only the upper bound on the stop
         // field, matching the 400 and 700 MHz captions. Neither field limits the other, so start
         // can exceed stop here.
         numStartFreq.Minimum = 400m;
-        numStartFreq.Bind(Visual.IsVisibleProperty, new Binding("MaxHoldVisible"));
+        numStartFreq.Bind(Visual.IsVisibleProperty, new Binding("IsSpectrumAnalysisMode"));
         mainPanel.Children.Add(NumericRow("Start\u00A0\u00A0(>= 400 MHz)", true, true, numStartFreq));
 
-        var numStopFreq = Numeric("NumStopFreq", "SweepStopFreqeuncyValue");
+        var numStopFreq = Numeric("NumStopFreq", "StopFreqMHz");
         numStopFreq.Maximum = 700m;
-        numStopFreq.Bind(Visual.IsVisibleProperty, new Binding("MaxHoldVisible"));
+        numStopFreq.Bind(Visual.IsVisibleProperty, new Binding("IsSpectrumAnalysisMode"));
         mainPanel.Children.Add(NumericRow("Stop\u00A0\u00A0(<= 700 MHz)", true, true, numStopFreq));
 
-        var numThreshold = Numeric("NumThreshold", "MaxHoldThreshold");
+        var numThreshold = Numeric("NumThreshold", "ThresholdDbm");
         mainPanel.Children.Add(NumericRow("Threshold (dB)", false, true, numThreshold));
 
-        var numBaseline = Numeric("NumBaseline", "MaxHoldBaseline");
+        var numBaseline = Numeric("NumBaseline", "BaselineDB");
         // Both the baseline field and its caption are hidden. The value still binds to
         // MaxHoldBaseline.
         numBaseline.IsVisible = false;
@@ -243,7 +248,7 @@ public partial class ControlPanel : UserControl
         var scoreCaption = TextLabel("Relative Score:", 0, new Thickness(0, 5, 0, 0));
         scoreCaption.IsVisible = false;
         scoreGrid.Children.Add(scoreCaption);
-        var lblRelativeScore = ValueLabel("lblRelativeScore", "RelativeScoreText", 1, new Thickness(5, 5, 0, 0));
+        var lblRelativeScore = ValueLabel("lblRelativeScore", "RelativeScoreUi", 1, new Thickness(5, 5, 0, 0));
         lblRelativeScore.IsVisible = false;
         scoreGrid.Children.Add(lblRelativeScore);
         statusPanel.Children.Add(scoreGrid);
@@ -266,9 +271,9 @@ public partial class ControlPanel : UserControl
             new Thickness(0, 0, 5, 0), new Thickness(0));
         frequencySetRow.Margin = new Thickness(0);
         mainPanel.Children.Add(frequencySetRow);
-        mainPanel.Children.Add(CountRow("btnShowChannelBands", "lblCountChannelBands", "CountChannelBandsDetected",
+        mainPanel.Children.Add(CountRow("btnShowChannelBands", "lblCountChannelBands", "CountChannelBands",
             new Thickness(0, 5, 5, 0), new Thickness(0, 5, 0, 0)));
-        mainPanel.Children.Add(CountRow("btnShowLockoutBands", "lblCountLockoutBands", "CountLockoutBandsDetected",
+        mainPanel.Children.Add(CountRow("btnShowLockoutBands", "lblCountLockoutBands", "CountLockoutBands",
             new Thickness(0, 5, 5, 0), new Thickness(0, 5, 0, 0)));
 
         mainPanel.Children.Add(new StackPanel { Children = { Named(new Separator(), "Sep5") } });
@@ -278,12 +283,12 @@ public partial class ControlPanel : UserControl
 
         var serialGrid = AutoColumnGrid(2);
         serialGrid.Children.Add(TextLabel("Serial #:", 0, new Thickness(0)));
-        serialGrid.Children.Add(ValueLabel("lblSerialNumber", "SerialNumber", 1, new Thickness(5, 0, 0, 0)));
+        serialGrid.Children.Add(ValueLabel("lblSerialNumber", "SerialNumberUi", 1, new Thickness(5, 0, 0, 0)));
         mainPanel.Children.Add(serialGrid);
 
         var radioGrid = AutoColumnGrid(2);
         radioGrid.Children.Add(TextLabel("Radio:", 0, new Thickness(0)));
-        radioGrid.Children.Add(ValueLabel("lblRadioModule", "RadioModule", 1, new Thickness(10, 0, 0, 0)));
+        radioGrid.Children.Add(ValueLabel("lblRadioModule", "RadioModuleUi", 1, new Thickness(10, 0, 0, 0)));
         mainPanel.Children.Add(radioGrid);
 
         var minFreqGrid = AutoColumnGrid(3);
@@ -300,7 +305,7 @@ public partial class ControlPanel : UserControl
 
         var versionGrid = AutoColumnGrid(2);
         versionGrid.Children.Add(TextLabel("SW Version:", 0, new Thickness(0)));
-        versionGrid.Children.Add(ValueLabel("lblVersion", "AppVersion", 1, new Thickness(10, 0, 0, 0)));
+        versionGrid.Children.Add(ValueLabel("lblVersion", "VersionUi", 1, new Thickness(10, 0, 0, 0)));
         mainPanel.Children.Add(versionGrid);
 
         var badDataGrid = AutoColumnGrid(2);
@@ -324,7 +329,7 @@ public partial class ControlPanel : UserControl
         Grid.SetColumn(lblBadDataPoints, 1);
         // The path goes through SweepData, so the label stays empty until a SweepData object is
         // present on the data context.
-        lblBadDataPoints.Bind(ContentControl.ContentProperty, new Binding("SweepData.CountBad"));
+        lblBadDataPoints.Bind(ContentControl.ContentProperty, new Binding("BadDataPointsUi"));
         badDataGrid.Children.Add(lblBadDataPoints);
         mainPanel.Children.Add(badDataGrid);
 

@@ -481,7 +481,7 @@ namespace FenraLia.Views
             if ( result == ButtonResult.Yes ) {
                 // The copied text repeats the title followed by a blank line, then the same body
                 // shown in the dialog.
-                await Avalonia.AvaloniaLocator.Current.GetService<IClipboard>()!.SetTextAsync("Smart Frequency Set" + Environment.NewLine + Environment.NewLine + strMessage);
+                await TopLevel.GetTopLevel(AppData.m_MainWindow).Clipboard.SetTextAsync("Smart Frequency Set" + Environment.NewLine + Environment.NewLine + strMessage);
             }
         }
 

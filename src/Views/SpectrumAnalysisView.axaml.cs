@@ -33,7 +33,15 @@ namespace FenraLia.Views
         {
             // Without arguments this call binds to the private overload, which loads the XAML but
             // does not assign the chart fields.
-            this.InitializeComponent();
+            this.InitializeComponent(true);
+            OurSpectrumChart = LvChart1;
+            OurWaterfallChart = LvChart2;
+            OurDensityChart = LvChart3;
+            OurThresholdChart = LvChart4;
+            OurDeltaChart = LvChart5;
+            OurSpectrumChart2 = LvChart6;
+            OurThresholdHeatmap = LvChart7;
+            OurAveragedTrace = LvChart8;
 
             // The most recently constructed view replaces any earlier one. It is set after
             // loading, so a loading failure keeps the previous value.

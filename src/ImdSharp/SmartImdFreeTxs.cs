@@ -1,0 +1,76 @@
+using FenraLia.Models;
+
+namespace ImdSharp;
+
+/// <summary>
+/// Greedy intermod-free transmitter sets in candidate order, in three tiers of stringency. Every
+/// picked frequency keeps ulMaxIm3Hz from every other one. Strictest: no third-order product
+/// (2f1-f2 or f1+f2-f3) of the picked set falls within ulMaxIm3Hz of a picked frequency.
+/// Moderate: the same with two-tone products only. Lenient: two-tone products keep half of it.
+/// </summary>
+public class SmartImdFreeTxs
+{
+    public ulong[] RankedStrictestTxs { get; private set; } = Array.Empty<ulong>();
+    public ulong[] RankedModerateTxs { get; private set; } = Array.Empty<ulong>();
+    public ulong[] RankedLenientTxs { get; private set; } = Array.Empty<ulong>();
+
+    public static SmartImdFreeTxs Calculate(ulong[] candidatesHz, ulong ulMaxIm3Hz)
+    {
+        long gap = (long)ulMaxIm3Hz;
+        List<long> left = candidatesHz.Select(u => (long)u).ToList();
+        List<long> picked = new List<long>(), twoTone = new List<long>(), threeTone = new List<long>();
+
+        return new SmartImdFreeTxs
+        {
+            RankedStrictestTxs = PickTier(left, picked, twoTone, threeTone, gap, gap),
+            RankedModerateTxs = PickTier(left, picked, twoTone, null, gap, gap),
+            RankedLenientTxs = PickTier(left, picked, twoTone, null, gap, gap / 2),
+        };
+    }
+
+    /// <summary>
+    /// Picks from the candidates left, checked against the products of all frequencies picked so
+    /// far; threeTone null leaves out the three-tone products.
+    /// </summary>
+    static ulong[] PickTier(List<long> left, List<long> picked, List<long> twoTone, List<long> threeTone, long gap, long imGap)
+    {
+        List<long> tier = new List<long>();
+        foreach (long c in left.ToList())
+        {
+            if (picked.Count >= Monitored.MAX_MONITORED_ITEMS) break;
+            if (IsNear(picked, c, gap) || IsNear(twoTone, c, imGap) || (threeTone != null && IsNear(threeTone, c, imGap))) continue;
+
+            List<long> newTwoTone = new List<long>(), newThreeTone = new List<long>();
+            foreach (long a in picked)
+            {
+                newTwoTone.Add(2 * c - a);
+                newTwoTone.Add(2 * a - c);
+                if (threeTone == null) continue;
+                foreach (long b in picked)
+                    if (a < b) newThreeTone.AddRange(new[] { c + a - b, c + b - a, a + b - c });
+            }
+            if (newTwoTone.Concat(newThreeTone).Any(p => IsNear(picked, p, imGap) || Math.Abs(p - c) < imGap)) continue;
+
+            Insert(picked, c);
+            newTwoTone.ForEach(p => Insert(twoTone, p));
+            newThreeTone.ForEach(p => Insert(threeTone, p));
+            tier.Add(c);
+            left.Remove(c);
+        }
+        return tier.Select(f => (ulong)f).ToArray();
+    }
+
+    static bool IsNear(List<long> sorted, long x, long distance)
+    {
+        int i = sorted.BinarySearch(x);
+        if (i >= 0) return true;
+        i = ~i;
+        return (i < sorted.Count && sorted[i] - x < distance) || (i > 0 && x - sorted[i - 1] < distance);
+    }
+
+    static void Insert(List<long> sorted, long x)
+    {
+        int i = sorted.BinarySearch(x);
+        sorted.Insert(i < 0 ? ~i : i, x);
+    }
+}
