@@ -251,7 +251,7 @@ public class ControlPanelViewModel : INotifyPropertyChanged
         }
     }
 
-    public async void ToggleClicked(bool is_checked)
+    public async void ToggleClicked(object is_checked)
     {
         UserControl ctrlPnl1 = MainViewModel._ourControlPanel.Find<UserControl>("CtrlPnl1");
         ToggleButton? startStopToggleButton = ctrlPnl1.Find<ToggleButton>("StartStopToggleButton");
