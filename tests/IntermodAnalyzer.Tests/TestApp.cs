@@ -1,0 +1,125 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Headless;
+using Avalonia.Interactivity;
+using Avalonia.Dialogs;
+using Avalonia.Dialogs.Internal;
+using Avalonia.Threading;
+using System.Reflection;
+using Avalonia.VisualTree;
+using FenraLia;
+using FenraLia.Models;
+using Xunit;
+
+[assembly: AvaloniaTestApplication(typeof(IntermodAnalyzer.Tests.TestApp))]
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: AvaloniaTestIsolation(AvaloniaTestIsolationLevel.PerAssembly)]
+
+namespace IntermodAnalyzer.Tests;
+
+/// <summary>
+/// The program's App on the headless platform. Started once the way Program starts it (no
+/// receiver on PATH, so the connect window comes up), all tests share its main window.
+/// </summary>
+public static class TestApp
+{
+    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<App>().UseHeadless(new AvaloniaHeadlessPlatformOptions()).UseManagedSystemDialogs();
+
+    public static readonly string StubFolder = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/rtl-sdr"));
+    static readonly string s_plainPath = Environment.GetEnvironmentVariable("PATH");
+    static ClassicDesktopStyleApplicationLifetime s_lifetime;
+
+    public static void UseReceiverStandIn(bool bUse)
+        => Environment.SetEnvironmentVariable("PATH", bUse ? StubFolder + ":" + s_plainPath : string.Join(":", s_plainPath.Split(':').Where(p => !File.Exists(Path.Combine(p, "rtl_test")))));
+
+    /// <summary>
+    /// Runs App's start-up as the desktop lifetime does (the headless session set up the App
+    /// without one), without a receiver on PATH, once; it ends at the connect window.
+    /// </summary>
+    public static void Start()
+    {
+        if (s_lifetime == null)
+        {
+            UseReceiverStandIn(false);
+            s_lifetime = new ClassicDesktopStyleApplicationLifetime { ShutdownMode = ShutdownMode.OnExplicitShutdown };
+            typeof(Application).GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
+                .First(f => f.FieldType == typeof(IApplicationLifetime)).SetValue(Application.Current, s_lifetime);
+            Call(Application.Current.OnFrameworkInitializationCompleted);
+        }
+        Assert.True(Pump(() => AppData.m_ConnectWindow?.IsVisible == true, 30000), "no connect window");
+    }
+
+    /// <summary>
+    /// Calls the program's async void method as the dispatcher does, outside the test's own
+    /// synchronization context (which would wait for the method to end).
+    /// </summary>
+    public static void Call(Action action)
+    {
+        var testContext = SynchronizationContext.Current;
+        SynchronizationContext.SetSynchronizationContext(new AvaloniaSynchronizationContext());
+        try { action(); }
+        finally { SynchronizationContext.SetSynchronizationContext(testContext); }
+    }
+
+    /// <summary>Runs the UI jobs until the condition holds; false on timeout.</summary>
+    public static bool Pump(Func<bool> until, int timeoutMs = 10000)
+    {
+        var end = DateTime.Now.AddMilliseconds(timeoutMs);
+        while (DateTime.Now < end)
+        {
+            Dispatcher.UIThread.RunJobs();
+            if (until()) return true;
+            Thread.Sleep(10);
+        }
+        Dispatcher.UIThread.RunJobs();
+        return until();
+    }
+
+    public static void Wait(Task task, int timeoutMs = 10000) => Assert.True(Pump(() => task.IsCompleted, timeoutMs), "task did not complete");
+
+    /// <summary>The open window whose text holds the words, e.g. a message box.</summary>
+    public static Window FindWindow(string text, int timeoutMs = 10000)
+    {
+        Window found = null;
+        Pump(() => (found = s_lifetime.Windows.LastOrDefault(w => w.IsVisible && Texts(w).Any(t => t.Contains(text)))) != null, timeoutMs);
+        Assert.True(found != null, $"no window shows '{text}'");
+        return found;
+    }
+
+    public static IEnumerable<string> Texts(Visual root)
+        => root.GetVisualDescendants().Select(v => v switch { TextBlock t => t.Text, ContentControl c => c.Content as string, _ => null })
+               .Where(t => t != null).Append((root as Window)?.Title ?? "");
+
+    public static void Click(Window window, string buttonText)
+    {
+        Button button = window.GetVisualDescendants().OfType<Button>().First(b => (b.Content as string) == buttonText || b.Name == buttonText);
+        button.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        if (button.Command?.CanExecute(button.CommandParameter) == true) button.Command.Execute(button.CommandParameter);
+        Dispatcher.UIThread.RunJobs();
+    }
+
+    /// <summary>Answers the message box that shows the words with the button, and returns its text.</summary>
+    public static string Answer(string text, string buttonText = "OK")
+    {
+        Window box = FindWindow(text);
+        string all = string.Join("\n", Texts(box));
+        Click(box, buttonText);
+        return all;
+    }
+
+    /// <summary>Picks the file in the file dialog that is open (Avalonia's own, as on a plain X11 desktop).</summary>
+    public static void PickFile(string path)
+    {
+        ManagedFileChooserViewModel chooser = null;
+        Assert.True(Pump(() => (chooser = s_lifetime.Windows.Where(w => w.IsVisible).SelectMany(w => w.GetVisualDescendants())
+            .Select(v => (v as StyledElement)?.DataContext).OfType<ManagedFileChooserViewModel>().FirstOrDefault()) != null), "no file dialog");
+        chooser.Navigate(Path.GetDirectoryName(path), null);
+        chooser.FileName = Path.GetFileName(path);
+        Pump(() => chooser.Items.Any(i => i.Path == path), 2000);
+        var item = chooser.Items.FirstOrDefault(i => i.Path == path);
+        if (item != null) chooser.SelectSingleFile(item);
+        chooser.Ok();
+        Dispatcher.UIThread.RunJobs();
+    }
+}
