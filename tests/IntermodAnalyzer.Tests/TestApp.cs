@@ -24,11 +24,12 @@ namespace IntermodAnalyzer.Tests;
 /// </summary>
 public static class TestApp
 {
-    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<App>().UseHeadless(new AvaloniaHeadlessPlatformOptions()).UseManagedSystemDialogs();
+    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<App>().UseSkia().UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false }).UseManagedSystemDialogs();
 
     public static readonly string StubFolder = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/rtl-sdr"));
     static readonly string s_plainPath = Environment.GetEnvironmentVariable("PATH");
     static ClassicDesktopStyleApplicationLifetime s_lifetime;
+    static readonly List<Window> s_windows = new();
 
     public static void UseReceiverStandIn(bool bUse)
         => Environment.SetEnvironmentVariable("PATH", bUse ? StubFolder + ":" + s_plainPath : string.Join(":", s_plainPath.Split(':').Where(p => !File.Exists(Path.Combine(p, "rtl_test")))));
@@ -43,6 +44,7 @@ public static class TestApp
         {
             UseReceiverStandIn(false);
             s_lifetime = new ClassicDesktopStyleApplicationLifetime { ShutdownMode = ShutdownMode.OnExplicitShutdown };
+            Window.WindowOpenedEvent.AddClassHandler(typeof(Window), (window, _) => s_windows.Add((Window)window));
             typeof(Application).GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
                 .First(f => f.FieldType == typeof(IApplicationLifetime)).SetValue(Application.Current, s_lifetime);
             Call(Application.Current.OnFrameworkInitializationCompleted);
@@ -82,7 +84,7 @@ public static class TestApp
     public static Window FindWindow(string text, int timeoutMs = 10000)
     {
         Window found = null;
-        Pump(() => (found = s_lifetime.Windows.LastOrDefault(w => w.IsVisible && Texts(w).Any(t => t.Contains(text)))) != null, timeoutMs);
+        Pump(() => (found = s_windows.LastOrDefault(w => w.IsVisible && Texts(w).Any(t => t.Contains(text)))) != null, timeoutMs);
         Assert.True(found != null, $"no window shows '{text}'");
         return found;
     }
@@ -112,7 +114,7 @@ public static class TestApp
     public static void PickFile(string path)
     {
         ManagedFileChooserViewModel chooser = null;
-        Assert.True(Pump(() => (chooser = s_lifetime.Windows.Where(w => w.IsVisible).SelectMany(w => w.GetVisualDescendants())
+        Assert.True(Pump(() => (chooser = s_windows.Where(w => w.IsVisible).SelectMany(w => w.GetVisualDescendants())
             .Select(v => (v as StyledElement)?.DataContext).OfType<ManagedFileChooserViewModel>().FirstOrDefault()) != null), "no file dialog");
         chooser.Navigate(Path.GetDirectoryName(path), null);
         chooser.FileName = Path.GetFileName(path);
