@@ -18,7 +18,7 @@ public class SmartImdFreeTxs
     {
         long gap = (long)ulMaxIm3Hz;
         List<long> left = candidatesHz.Select(u => (long)u).ToList();
-        List<long> picked = new List<long>(), twoTone = new List<long>(), threeTone = new List<long>();
+        SortedSet<long> picked = new SortedSet<long>(), twoTone = new SortedSet<long>(), threeTone = new SortedSet<long>();
 
         return new SmartImdFreeTxs
         {
@@ -32,7 +32,7 @@ public class SmartImdFreeTxs
     /// Picks from the candidates left, checked against the products of all frequencies picked so
     /// far; threeTone null leaves out the three-tone products.
     /// </summary>
-    static ulong[] PickTier(List<long> left, List<long> picked, List<long> twoTone, List<long> threeTone, long gap, long imGap)
+    static ulong[] PickTier(List<long> left, SortedSet<long> picked, SortedSet<long> twoTone, SortedSet<long> threeTone, long gap, long imGap)
     {
         List<long> tier = new List<long>();
         foreach (long c in left.ToList())
@@ -51,26 +51,19 @@ public class SmartImdFreeTxs
             }
             if (newTwoTone.Concat(newThreeTone).Any(p => IsNear(picked, p, imGap) || Math.Abs(p - c) < imGap)) continue;
 
-            Insert(picked, c);
-            newTwoTone.ForEach(p => Insert(twoTone, p));
-            newThreeTone.ForEach(p => Insert(threeTone, p));
+            picked.Add(c);
+            twoTone.UnionWith(newTwoTone);
+            threeTone?.UnionWith(newThreeTone);
             tier.Add(c);
             left.Remove(c);
         }
         return tier.Select(f => (ulong)f).ToArray();
     }
 
-    static bool IsNear(List<long> sorted, long x, long distance)
+    /// <summary>True when the set holds a value less than distance from x (x itself at least).</summary>
+    static bool IsNear(SortedSet<long> set, long x, long distance)
     {
-        int i = sorted.BinarySearch(x);
-        if (i >= 0) return true;
-        i = ~i;
-        return (i < sorted.Count && sorted[i] - x < distance) || (i > 0 && x - sorted[i - 1] < distance);
-    }
-
-    static void Insert(List<long> sorted, long x)
-    {
-        int i = sorted.BinarySearch(x);
-        sorted.Insert(i < 0 ? ~i : i, x);
+        long d = Math.Max(distance, 1);
+        return set.GetViewBetween(x - d + 1, x + d - 1).Count > 0;
     }
 }

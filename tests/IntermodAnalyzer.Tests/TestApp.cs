@@ -24,12 +24,14 @@ namespace IntermodAnalyzer.Tests;
 /// </summary>
 public static class TestApp
 {
-    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<App>().UseSkia().UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false }).UseManagedSystemDialogs();
+    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<App>().UseSkia().UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false }).UseManagedSystemDialogs()
+        .AfterSetup(_ => s_uiContext = SynchronizationContext.Current);
 
     public static readonly string StubFolder = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/rtl-sdr"));
     static readonly string s_plainPath = Environment.GetEnvironmentVariable("PATH");
     static ClassicDesktopStyleApplicationLifetime s_lifetime;
     static readonly List<Window> s_windows = new();
+    static SynchronizationContext s_uiContext;
 
     public static void UseReceiverStandIn(bool bUse)
         => Environment.SetEnvironmentVariable("PATH", bUse ? StubFolder + ":" + s_plainPath : string.Join(":", s_plainPath.Split(':').Where(p => !File.Exists(Path.Combine(p, "rtl_test")))));
@@ -42,6 +44,10 @@ public static class TestApp
     {
         if (s_lifetime == null)
         {
+            // The file dialogs open in the documents folder, so the home of the run has one.
+            string home = Directory.CreateTempSubdirectory().FullName;
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", home);
             UseReceiverStandIn(false);
             s_lifetime = new ClassicDesktopStyleApplicationLifetime { ShutdownMode = ShutdownMode.OnExplicitShutdown };
             Window.WindowOpenedEvent.AddClassHandler(typeof(Window), (window, _) => s_windows.Add((Window)window));
@@ -50,6 +56,8 @@ public static class TestApp
             Call(Application.Current.OnFrameworkInitializationCompleted);
         }
         Assert.True(Pump(() => AppData.m_ConnectWindow?.IsVisible == true, 30000), "no connect window");
+        // The rest of the test runs the program's async void methods as the dispatcher does.
+        SynchronizationContext.SetSynchronizationContext(s_uiContext);
     }
 
     /// <summary>
@@ -59,7 +67,7 @@ public static class TestApp
     public static void Call(Action action)
     {
         var testContext = SynchronizationContext.Current;
-        SynchronizationContext.SetSynchronizationContext(new AvaloniaSynchronizationContext());
+        SynchronizationContext.SetSynchronizationContext(s_uiContext);
         try { action(); }
         finally { SynchronizationContext.SetSynchronizationContext(testContext); }
     }
@@ -84,8 +92,8 @@ public static class TestApp
     public static Window FindWindow(string text, int timeoutMs = 10000)
     {
         Window found = null;
-        Pump(() => (found = s_windows.LastOrDefault(w => w.IsVisible && Texts(w).Any(t => t.Contains(text)))) != null, timeoutMs);
-        Assert.True(found != null, $"no window shows '{text}'");
+        Pump(() => (found = s_windows.LastOrDefault(w => w.IsVisible && w != AppData.m_MainWindow && Texts(w).Any(t => t.Contains(text)))) != null, timeoutMs);
+        Assert.True(found != null, $"no window shows '{text}': " + string.Join(" | ", s_windows.Where(w => w.IsVisible && w != AppData.m_MainWindow).Select(w => string.Join("/", Texts(w)))));
         return found;
     }
 
@@ -114,14 +122,14 @@ public static class TestApp
     public static void PickFile(string path)
     {
         ManagedFileChooserViewModel chooser = null;
-        Assert.True(Pump(() => (chooser = s_windows.Where(w => w.IsVisible).SelectMany(w => w.GetVisualDescendants())
-            .Select(v => (v as StyledElement)?.DataContext).OfType<ManagedFileChooserViewModel>().FirstOrDefault()) != null), "no file dialog");
+        Assert.True(Pump(() => (chooser = s_windows.Where(w => w.IsVisible).Select(w => (w.Content as StyledElement)?.DataContext)
+            .OfType<ManagedFileChooserViewModel>().FirstOrDefault()) != null), "no file dialog" + string.Join(",", s_windows.Select(w => w.GetType().Name + w.IsVisible + (w.Content?.GetType().Name) + ((w.Content as StyledElement)?.DataContext?.GetType().Name))));
         chooser.Navigate(Path.GetDirectoryName(path), null);
         chooser.FileName = Path.GetFileName(path);
         Pump(() => chooser.Items.Any(i => i.Path == path), 2000);
         var item = chooser.Items.FirstOrDefault(i => i.Path == path);
         if (item != null) chooser.SelectSingleFile(item);
-        chooser.Ok();
+        else chooser.Ok();
         Dispatcher.UIThread.RunJobs();
     }
 }
