@@ -39,7 +39,7 @@ public class MyRtlSdr
     public static readonly object _subscanLock = new object();
 
     private static Process _rtlPower;
-    private static bool _stopRequested;
+    private static volatile bool _stopRequested;
 
     private static string RunTool(string strFileName, string strArguments)
     {
@@ -122,8 +122,7 @@ public class MyRtlSdr
         Thread.CurrentThread.IsBackground = true;
         while (!AppData.IsAppExiting)
         {
-            if (!AppData.IsPermittedToScan) _stopRequested = false;
-            if (!AppData.IsPermittedToScan || _stopRequested)
+            if (!AppData.IsPermittedToScan)
             {
                 Thread.Sleep(50);
                 continue;
@@ -135,8 +134,9 @@ public class MyRtlSdr
             catch (Exception ex)
             {
                 Logger.Append($"*** ERROR: ThreadProc_ScanAndParse: {ex.Message}");
-                Thread.Sleep(1000);
             }
+            // A stop ends rtl_power before it forbids scanning; the pause lets it do both.
+            Thread.Sleep(500);
         }
     }
 
@@ -150,6 +150,7 @@ public class MyRtlSdr
             strArguments += $" \"{strFilename}\"";
         }
         Logger.Append($"rtl_power {strArguments}");
+        _stopRequested = false;
 
         _rtlPower = Process.Start(new ProcessStartInfo("rtl_power", strArguments)
         {
@@ -164,7 +165,7 @@ public class MyRtlSdr
         if (ScanDataMode == SCAN_DATA_MODE.stdout)
         {
             string row;
-            while ((row = _rtlPower.StandardOutput.ReadLine()) != null) OnRow(row);
+            while (!_stopRequested && AppData.IsPermittedToScan && (row = _rtlPower.StandardOutput.ReadLine()) != null) OnRow(row);
         }
         else
         {
@@ -183,17 +184,18 @@ public class MyRtlSdr
                     pending = rows[^1];
                     foreach (string row in rows[..^1]) OnRow(row);
                 }
-                if (bExited) break;
+                if (bExited || _stopRequested || !AppData.IsPermittedToScan) break;
                 Thread.Sleep(100);
             }
             stream?.Dispose();
         }
+        if (!_rtlPower.HasExited) _rtlPower.Kill();
         _rtlPower.WaitForExit();
     }
 
     private static void OnRow(string row)
     {
-        if (!AppData.IsPermittedToScan || row.Trim().Length == 0) return;
+        if (!AppData.IsPermittedToScan || _stopRequested || row.Trim().Length == 0) return;
         if (Settings.EnableDiagnosticDataLogging) Logger.Append(row);
 
         Subscan subscan = ParseRow(row);
@@ -250,7 +252,7 @@ public class MyRtlSdr
         ulong ulStepHz = (ulong)Subscan.ActualStepSizeHz;
         List<(double f, double a)> points = Scan.GuiSubscans
             .SelectMany(s => s.FrequenciesMHz.Zip(s.AmplitudesDBM, (f, a) => (f, a)))
-            .Where(p => p.f >= CurrentStartFreqMHz && p.f <= CurrentStopFreqMHz)
+            .Where(p => p.f >= CurrentStartFreqMHz && p.f < CurrentStopFreqMHz)
             .GroupBy(p => p.f).Select(g => g.First()).OrderBy(p => p.f).ToList();
         Scan.GuiSubscans.Clear();
         if (points.Count < 2) return;
