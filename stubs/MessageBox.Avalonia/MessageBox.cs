@@ -68,16 +68,16 @@ namespace MessageBox.Avalonia
 
         public MsBoxStandardWindow(MessageBoxStandardParams p)
         {
-            StackPanel buttons = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 8, HorizontalAlignment = HorizontalAlignment.Right };
-            StackPanel content = new StackPanel { Margin = new global::Avalonia.Thickness(16), Spacing = 12 };
+            StackPanel buttons = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 8, Margin = new global::Avalonia.Thickness(16), HorizontalAlignment = HorizontalAlignment.Right };
+            StackPanel content = new StackPanel { Margin = new global::Avalonia.Thickness(16, 16, 16, 0), Spacing = 12 };
             if (!string.IsNullOrEmpty(p.ContentHeader))
                 content.Children.Add(new TextBlock { Text = p.ContentHeader, FontWeight = FontWeight.Bold, FontSize = 16 });
             content.Children.Add(new TextBlock { Text = p.ContentMessage, TextWrapping = TextWrapping.Wrap });
-            content.Children.Add(buttons);
+            DockPanel.SetDock(buttons, Dock.Bottom);
             _window = new Window
             {
                 Title = p.ContentTitle,
-                Content = new ScrollViewer { Content = content },
+                Content = new DockPanel { Children = { buttons, new ScrollViewer { Content = content } } },
                 WindowStartupLocation = p.WindowStartupLocation,
                 CanResize = p.CanResize,
                 MaxWidth = p.MaxWidth,
