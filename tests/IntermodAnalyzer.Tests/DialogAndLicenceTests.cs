@@ -39,10 +39,10 @@ public class DialogAndLicenceTests
     public void Diagnostic_logging_is_enabled_only_on_yes()
     {
         Start();
-        Call(MainViewModel.OurMainViewModel.DiagnosticLogging);
+        MainViewModel.OurMainViewModel.DiagnosticLogging();
         Answer("Do you wish to enable diagnostic data logging?", "No");
         Assert.False(Settings.EnableDiagnosticDataLogging);
-        Call(MainViewModel.OurMainViewModel.DiagnosticLogging);
+        MainViewModel.OurMainViewModel.DiagnosticLogging();
         Answer("Do you wish to enable diagnostic data logging?", "Yes");
         Assert.True(Settings.EnableDiagnosticDataLogging);
         Settings.EnableDiagnosticDataLogging = false;
@@ -64,16 +64,16 @@ public class DialogAndLicenceTests
         TextBox email = licence.FindControl<TextBox>("txtEmail"), key = licence.FindControl<TextBox>("txtLicenseKey");
 
         email.Text = "not an address";
-        Call(() => Click(licence, "BtnSubmit"));
+        Click(licence, "BtnSubmit");
         Assert.Contains("is not a valid eMail address", Answer("INVALID EMAIL"));
 
         email.Text = "tester@example.com";
         key.Text = "INTERMOD-1";
-        Call(() => Click(licence, "BtnSubmit"));
+        Click(licence, "BtnSubmit");
         Assert.Contains("'INTERMOD-1' is not a valid license key", Answer("INVALID LICENSE KEY"));
 
         key.Text = "INTERMOD-ABC123";
-        Call(() => Click(licence, "BtnSubmit"));
+        Click(licence, "BtnSubmit");
         Assert.Contains("The license key INTERMOD-ABC123 is not valid", Answer("INVALID LICENSE KEY"));
         Pump(() => false, 1500);
         Assert.Equal(-1, AppData.RegistrationStatus);

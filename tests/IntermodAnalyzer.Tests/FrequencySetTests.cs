@@ -104,12 +104,11 @@ public class FrequencySetTests
         Assert.Equal(count, SmartFrequenciesViewModel.SmartFrequencies.Count);
         Assert.Equal(Monitored.StrictestFreqsMHz[0], SmartFrequenciesViewModel.SmartFrequencies[0].FrequencyMhz);
 
-        Call(() => Click(AppData.m_MainWindow, "btnShowFrequencySet"));
+        Click(AppData.m_MainWindow, "btnShowFrequencySet");
         Assert.Contains("Strictest Stringency", Answer("Smart Frequency Set", "Yes"));
-        string copied = null;
         Task<string> clipboard = TopLevel.GetTopLevel(AppData.m_MainWindow).Clipboard.GetTextAsync();
         Wait(clipboard);
-        copied = clipboard.Result;
+        string copied = clipboard.Result;
         Assert.StartsWith("Smart Frequency Set", copied);
         Assert.Contains($"{Monitored.StrictestFreqsMHz[0]:#.000} MHz", copied);
     }
@@ -121,14 +120,14 @@ public class FrequencySetTests
         ControlPanel panel = MainViewModel._ourControlPanel;
         bool generated = true;
         Settings.IsGenLockChecked = true;
-        Call(() => generated = panel.OnGenerateFrequencySet());
+        generated = panel.OnGenerateFrequencySet();
         Settings.IsGenLockChecked = false;
         Assert.False(generated);
         Assert.Contains("The frequency set is locked", Answer("INTERMOD ERROR"));
 
         Intermod.ChannelBandsList_LowerFreqMHz.Add(480); Intermod.ChannelBandsList_UpperFreqMHz.Add(481);
         Intermod.LockoutBandsList_LowerFreqMHz.Add(479); Intermod.LockoutBandsList_UpperFreqMHz.Add(482);
-        Call(() => generated = panel.OnGenerateFrequencySet());
+        generated = panel.OnGenerateFrequencySet();
         Intermod.ChannelBandsList_LowerFreqMHz.Clear(); Intermod.ChannelBandsList_UpperFreqMHz.Clear();
         Intermod.LockoutBandsList_LowerFreqMHz.Clear(); Intermod.LockoutBandsList_UpperFreqMHz.Clear();
         Assert.False(generated);
@@ -145,24 +144,24 @@ public class FrequencySetTests
         File.WriteAllText(lockouts, "475.000-476.000\n");
         File.WriteAllText(broken, "470.000:480.000\n");
 
-        Call(MainViewModel.OurMainViewModel.ImportChannelBands);
+        MainViewModel.OurMainViewModel.ImportChannelBands();
         PickFile(channels);
         Answer("[1] 500.000-510.000 MHz");
-        Call(MainViewModel.OurMainViewModel.ImportLockoutBands);
+        MainViewModel.OurMainViewModel.ImportLockoutBands();
         PickFile(lockouts);
         Answer("[0] 475.000-476.000 MHz");
         Assert.Equal("Channel Bands: 2", MainViewModel._ourControlPanel.Find<Label>("lblCountChannelBands").Content);
         Assert.All(Monitored.MonitoredFreqsMHz, f => Assert.True((f >= 470 && f < 475 || f > 476 && f <= 480) || (f >= 500 && f <= 510)));
 
-        Call(() => Click(AppData.m_MainWindow, "btnShowLockoutBands"));
+        Click(AppData.m_MainWindow, "btnShowLockoutBands");
         Answer("[0] 475.000-476.000 MHz");
 
-        Call(MainViewModel.OurMainViewModel.ImportLockoutBands);
+        MainViewModel.OurMainViewModel.ImportLockoutBands();
         PickFile(broken);
         Assert.Contains("is not a valid Lockout Bands file", Answer("INVALID CSV FILE"));
 
-        Call(MainViewModel.OurMainViewModel.RemoveChannelBands);
-        Call(MainViewModel.OurMainViewModel.RemoveLockoutBands);
+        MainViewModel.OurMainViewModel.RemoveChannelBands();
+        MainViewModel.OurMainViewModel.RemoveLockoutBands();
         Pump(() => Intermod.ChannelBandsList_LowerFreqMHz.Count == 0 && Intermod.LockoutBandsList_LowerFreqMHz.Count == 0);
         Assert.Empty(Intermod.ChannelBandsList_LowerFreqMHz);
         Assert.Empty(Intermod.LockoutBandsList_LowerFreqMHz);
@@ -177,12 +176,12 @@ public class FrequencySetTests
         string folder = Directory.CreateTempSubdirectory().FullName;
         string exported = Path.Combine(folder, "set.csv"), broken = Path.Combine(folder, "broken.csv");
 
-        Call(MainViewModel.OurMainViewModel.ExportFrequencySet);
+        MainViewModel.OurMainViewModel.ExportFrequencySet();
         PickFile(exported);
         Assert.True(Pump(() => File.Exists(exported) && File.ReadAllText(exported).Contains("[Lenient_Stringency]")));
 
         Monitored.MonitoredFreqsMHz.Clear();
-        Call(MainViewModel.OurMainViewModel.ImportSmartFreqSet);
+        MainViewModel.OurMainViewModel.ImportSmartFreqSet();
         PickFile(exported);
         Answer("Smart Frequency Set", "No");
         Assert.Equal(all, Monitored.MonitoredFreqsMHz);
@@ -190,7 +189,7 @@ public class FrequencySetTests
         Assert.True(Settings.IsGenLockChecked);
 
         File.WriteAllText(broken, "470.000\n");
-        Call(MainViewModel.OurMainViewModel.ImportSmartFreqSet);
+        MainViewModel.OurMainViewModel.ImportSmartFreqSet();
         PickFile(broken);
         Assert.Contains("is not a valid Smart Frequency Set file", Answer("INVALID SMART FREQUENCY SET"));
         MainViewModel._ourControlPanel.SetGenLock(false);

@@ -30,11 +30,11 @@ public class StartTests
     {
         Start();
         TabControl tabs = AppData.m_MainWindow.Find<TabControl>("ModeTabs");
-        Call(() => tabs.SelectedIndex = 3);
+        tabs.SelectedIndex = 3;
         Assert.Equal(ScanMode.MonitoredBands, Settings.CurrentScanMode);
-        Call(() => tabs.SelectedIndex = 1);
+        tabs.SelectedIndex = 1;
         Assert.Equal(ScanMode.SmartFreqs, Settings.CurrentScanMode);
-        Call(() => tabs.SelectedIndex = 0);
+        tabs.SelectedIndex = 0;
         Assert.Equal(ScanMode.SpectrumAnalysis, Settings.CurrentScanMode);
     }
 
@@ -47,13 +47,13 @@ public class StartTests
         bool accepted = true;
 
         threshold.Value = 50;
-        Call(() => accepted = ControlPanelViewModel._viewModel.ValidateInputs());
+        accepted = ControlPanelViewModel._viewModel.ValidateInputs();
         Assert.False(accepted);
         Assert.Contains("A valid threshold value is between -60 dBm and 10 dBm", Answer("INVALID THRESHOLD VALUE"));
         Assert.Equal((decimal)Settings.CurrentThresholdDBM, threshold.Value);
 
         start.Value = 650;
-        Call(() => accepted = ControlPanelViewModel._viewModel.ValidateInputs());
+        accepted = ControlPanelViewModel._viewModel.ValidateInputs();
         Assert.False(accepted);
         Assert.Contains("The Start frequency is greater than the Stop frequency", Answer("INVALID FREQUENCIES"));
         Assert.Equal((decimal)Settings.CurrentStartFreqMHz, start.Value);

@@ -42,6 +42,9 @@ public static class TestApp
     /// </summary>
     public static void Start()
     {
+        // The test runs the program's async void methods as the dispatcher does, outside its
+        // own synchronization context (which would wait for them to end).
+        SynchronizationContext.SetSynchronizationContext(s_uiContext);
         if (s_lifetime == null)
         {
             // The file dialogs open in the documents folder, so the home of the run has one.
@@ -53,23 +56,9 @@ public static class TestApp
             Window.WindowOpenedEvent.AddClassHandler(typeof(Window), (window, _) => s_windows.Add((Window)window));
             typeof(Application).GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
                 .First(f => f.FieldType == typeof(IApplicationLifetime)).SetValue(Application.Current, s_lifetime);
-            Call(Application.Current.OnFrameworkInitializationCompleted);
+            Application.Current.OnFrameworkInitializationCompleted();
         }
         Assert.True(Pump(() => AppData.m_ConnectWindow?.IsVisible == true, 30000), "no connect window");
-        // The rest of the test runs the program's async void methods as the dispatcher does.
-        SynchronizationContext.SetSynchronizationContext(s_uiContext);
-    }
-
-    /// <summary>
-    /// Calls the program's async void method as the dispatcher does, outside the test's own
-    /// synchronization context (which would wait for the method to end).
-    /// </summary>
-    public static void Call(Action action)
-    {
-        var testContext = SynchronizationContext.Current;
-        SynchronizationContext.SetSynchronizationContext(s_uiContext);
-        try { action(); }
-        finally { SynchronizationContext.SetSynchronizationContext(testContext); }
     }
 
     /// <summary>Runs the UI jobs until the condition holds; false on timeout.</summary>
@@ -123,7 +112,7 @@ public static class TestApp
     {
         ManagedFileChooserViewModel chooser = null;
         Assert.True(Pump(() => (chooser = s_windows.Where(w => w.IsVisible).Select(w => (w.Content as StyledElement)?.DataContext)
-            .OfType<ManagedFileChooserViewModel>().FirstOrDefault()) != null), "no file dialog" + string.Join(",", s_windows.Select(w => w.GetType().Name + w.IsVisible + (w.Content?.GetType().Name) + ((w.Content as StyledElement)?.DataContext?.GetType().Name))));
+            .OfType<ManagedFileChooserViewModel>().FirstOrDefault()) != null), "no file dialog");
         chooser.Navigate(Path.GetDirectoryName(path), null);
         chooser.FileName = Path.GetFileName(path);
         Pump(() => chooser.Items.Any(i => i.Path == path), 2000);
