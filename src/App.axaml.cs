@@ -4,6 +4,7 @@ using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Markup.Xaml;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -86,16 +87,17 @@ namespace FenraLia
                         if ((CurrentStartFreqMHz.Length >= 2) && (CurrentStopFreqMHz.Length >= 2))
                         {
                             Logger.Append("Valid INI file...");
-                            double minFreqMHz = Convert.ToDouble(DeviceMinFreqMHz);
-                            double maxFreqMHz = Convert.ToDouble(DeviceMaxFreqMHz);
-                            double minSpanMHz = Convert.ToDouble(DeviceMinSpanMHz);
-                            double maxSpanMHz = Convert.ToDouble(DeviceMaxSpanMHz);
-                            double startFreqMHz = Convert.ToDouble(CurrentStartFreqMHz);
-                            double stopFreqMHz = Convert.ToDouble(CurrentStopFreqMHz);
-                            double correctionDB = Convert.ToDouble(CorrectionDB);
-                            double densityYCorrection = Convert.ToDouble(DensityYCorrection);
-                            double defaultThreshold = Convert.ToDouble(DefaultThreshold);
-                            double defaultBaseline = Convert.ToDouble(DefaultBaseline);
+                            // The INI holds dot-decimal numbers, whatever the locale.
+                            double minFreqMHz = Convert.ToDouble(DeviceMinFreqMHz, CultureInfo.InvariantCulture);
+                            double maxFreqMHz = Convert.ToDouble(DeviceMaxFreqMHz, CultureInfo.InvariantCulture);
+                            double minSpanMHz = Convert.ToDouble(DeviceMinSpanMHz, CultureInfo.InvariantCulture);
+                            double maxSpanMHz = Convert.ToDouble(DeviceMaxSpanMHz, CultureInfo.InvariantCulture);
+                            double startFreqMHz = Convert.ToDouble(CurrentStartFreqMHz, CultureInfo.InvariantCulture);
+                            double stopFreqMHz = Convert.ToDouble(CurrentStopFreqMHz, CultureInfo.InvariantCulture);
+                            double correctionDB = Convert.ToDouble(CorrectionDB, CultureInfo.InvariantCulture);
+                            double densityYCorrection = Convert.ToDouble(DensityYCorrection, CultureInfo.InvariantCulture);
+                            double defaultThreshold = Convert.ToDouble(DefaultThreshold, CultureInfo.InvariantCulture);
+                            double defaultBaseline = Convert.ToDouble(DefaultBaseline, CultureInfo.InvariantCulture);
 
                             Device.MinFrequencyMHz = minFreqMHz;
                             Device.MaxFrequencyMHz = maxFreqMHz;
@@ -262,10 +264,7 @@ namespace FenraLia
                             splashScreen.Close();
 
                             Logger.Append("Check latest version...");
-                            string latestVersionSimple = LatestVersion.Replace(".", "");
-                            string currentVersionSimple = CurrentVersion.Replace(".", "");
-                            int nLatest = 0, nCurrent = 0;
-                            if ((int.TryParse(currentVersionSimple, out nCurrent)) && (int.TryParse(latestVersionSimple, out nLatest)) && (nLatest != nCurrent))
+                            if ((Version.TryParse(CurrentVersion, out Version current)) && (Version.TryParse(LatestVersion, out Version latest)) && (latest > current))
                             {
                                 Logger.Append("Connection success #1...");
                                 string message = $"New version ({LatestVersion}) available. Check for updates under 'Help' menu.";

@@ -251,6 +251,12 @@ public class Monitored
                     maxValue = Chart.GuiTraceFrequenciesMHz.Count - 1;
                 }
 
+                // A frequency outside the trace (index -1) gets an empty window.
+                if (item < 0)
+                {
+                    maxValue = minValue;
+                }
+
                 // This value remains when the window holds no points, for example with a
                 // single-point trace.
                 double val = -9999;
@@ -267,11 +273,14 @@ public class Monitored
             }
         }
 
-        int nnn = 0;
+        int nnn = -1;
 
-        // nnn advances only for rows that pass the stringency filter.
+        // nnn advances for every frequency, filtered or not, so it stays the frequency's index
+        // into NeighborhoodMaxAmplitudes.
         foreach (double item in Monitored.MonitoredFreqsMHz)
         {
+            nnn++;
+
             // The stringency is looked up by the frequency's default string form.
             Stringency stringency = Support.GetStringency(item.ToString());
 
@@ -334,8 +343,6 @@ public class Monitored
                        IsEnabled                        = true,
                        RescaledThresholdWidth           = (int)(Support.ComputeRescaledThresholdWidth((double)Settings.CurrentThresholdDBM)),
                    });
-
-            nnn++;
         }
 
         // This replaces the collection instead of changing it, and TableData raises no change

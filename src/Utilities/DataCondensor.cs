@@ -48,7 +48,7 @@ namespace FenraLia.Utilities
                 var i = 1;
                 // First calculate the minimum integral (i) that causes (i*iRequestedCount) to be greater than or equal to listInput.Count
                 // This helps to find the integral multiplier needed to completely fill listInput with values instead of leaving partial space
-                for (int iTemp = 1; iTemp < 10000; iTemp++)
+                for (int iTemp = 1; iTemp <= listInput.Count; iTemp++)
                 {
                     if ((iTemp * iRequestedCount) >= listInput.Count)
                     {
@@ -78,10 +78,10 @@ namespace FenraLia.Utilities
                         }
                         else if(ListDataType.FreqMHz == eListDataType)
                         {
-                            // The padded frequency is index times step size, in the step's own
-                            // units, not offset from the trace start.
+                            // The padded frequency continues the trace from its start, one step
+                            // (in MHz) per index.
                             listOutput2.Add(
-                                c * Subscan.ActualStepSizeHz);
+                                listInput[0] + c * Subscan.ActualStepSizeHz / 1000000);
                         }
                         else
                         {

@@ -148,9 +148,7 @@ public class DeltaTrace
             return;
         }
 
-        // The frequencies are condensed with ListDataType.AmpDB here, while Update uses
-        // ListDataType.FreqMHz for the same list.
-        _referenceFrequenciesMHz = DataCondensor.CreateCondensedList(Chart.ReferenceFrequenciesMHz, MyRtlSdr.REQUESTED_CONDENSED_SIZE_LORES, ListDataType.AmpDB);
+        _referenceFrequenciesMHz = DataCondensor.CreateCondensedList(Chart.ReferenceFrequenciesMHz, MyRtlSdr.REQUESTED_CONDENSED_SIZE_LORES, ListDataType.FreqMHz);
 
         // A size mismatch leaves the partly built lists in place, and the chart is not touched.
         if (_referenceFrequenciesMHz.Count != MyRtlSdr.REQUESTED_CONDENSED_SIZE_LORES)
@@ -253,6 +251,8 @@ public class DeltaTrace
 
                     if (_referenceTraceAmplitudesDBM.Count != MyRtlSdr.REQUESTED_CONDENSED_SIZE_LORES)
                     {
+                        // Emptied, so the next call condenses the reference again.
+                        _referenceTraceAmplitudesDBM.Clear();
                         Logger.Append("*** ERROR: OnSweepReceived: Bad data: _referenceTraceAmplitudesDBM");
                         Settings.LastErrorCode = ErrorCodes.BadData;
                         return;
@@ -262,6 +262,7 @@ public class DeltaTrace
 
                     if (_referenceFrequenciesMHz.Count != MyRtlSdr.REQUESTED_CONDENSED_SIZE_LORES)
                     {
+                        _referenceTraceAmplitudesDBM.Clear();
                         Logger.Append("*** ERROR: OnSweepReceived: Bad data: _referenceFrequenciesMHz");
                         Settings.LastErrorCode = ErrorCodes.BadData;
                         return;

@@ -73,7 +73,7 @@ namespace FenraLia.Utilities
                 // Turning off easing stops each redraw from animating between the old and new
                 // grid.
                 lvChart.EasingFunction = null;
-                lvChart.Background = new SolidColorBrush(new Avalonia.Media.Color(0, 11, 11, 11), 1);
+                lvChart.Background = new SolidColorBrush(new Avalonia.Media.Color(255, 11, 11, 11), 1);
 
                 // Rebuilds the grid as ROWS_DENSITY rows of COLS_DENSITY zeros, which discards any
                 // accumulated heat.
@@ -178,7 +178,7 @@ namespace FenraLia.Utilities
         {
             // The trace chart uses the same unanimated, dark background as the density map.
             lvChart.EasingFunction = null;
-            lvChart.Background = new SolidColorBrush(new Avalonia.Media.Color(0, 11, 11, 11), 1);
+            lvChart.Background = new SolidColorBrush(new Avalonia.Media.Color(255, 11, 11, 11), 1);
 
             //--------------------------------------------
             //CARTESIAN AXIS
@@ -350,122 +350,115 @@ namespace FenraLia.Utilities
                 //--------------------------------------------
                 // load in new points
                 //--------------------------------------------
-                for (iCol = 1; iCol < COLS_DENSITY; iCol++)
+                for (iCol = 0; iCol < COLS_DENSITY; iCol++)
                 {
-                    for (int r = 0; r < ROWS_DENSITY; r++)
+                    //--------------------------------------------
+                    int iiRow = (int)area[iCol];
+
+                    if (iiRow < AMPLITUDE_LOWER)
                     {
-                        //--------------------------------------------
-                        int iiRow = (int)area[iCol];
+                        iiRow = AMPLITUDE_LOWER;
+                    }
+                    else if (iiRow > AMPLITUDE_UPPER)
+                    {
+                        iiRow = AMPLITUDE_UPPER;
+                    }
+                    //--------------------------------------------
+                    double bas = (double)Settings.CurrentBaselineDB;
+                    double top = (bas + 50)
+                        ;
 
-                        if (iiRow < AMPLITUDE_LOWER)
+                    double DBM_MIN_REFERENCE = -120;
+                    double DBM_MAX_REFERENCE = -60;
+
+                    // The threshold is rescaled with the same baseline mapping as the
+                    // readings. This lets it be compared directly with iiRow, so only readings
+                    // at or above the threshold add heat.
+                    double dV_new = ((Settings.CurrentThresholdDBM.Value - bas) * (DBM_MAX_REFERENCE - DBM_MIN_REFERENCE) / (top - bas)) + DBM_MIN_REFERENCE;
+                    //--------------------------------------------
+                    if (iiRow >= dV_new)
+                    {
+                        // This converts display dBm to a row. Example: -90 - (-120) = 30, plus
+                        // the device correction. A nonzero DensityYCorrection can push rows
+                        // outside the grid, and the check below drops those rows.
+                        iRow = iiRow - AMPLITUDE_LOWER + (int)Device.DensityYCorrection;
+
+                        // -1 * AMPLITUDE_UPPER is 60, the same value as ROWS_DENSITY, so this
+                        // keeps iRow a valid row index.
+                        if (iRow >= 0 && iRow < -1 * AMPLITUDE_UPPER)
                         {
-                            iiRow = AMPLITUDE_LOWER;
-                        }
-                        else if (iiRow > AMPLITUDE_UPPER)
-                        {
-                            iiRow = AMPLITUDE_UPPER;
-                        }
-                        //--------------------------------------------
-                        double bas = (double)Settings.CurrentBaselineDB;
-                        double top = (bas + 50)
-                            ;
+                            int iiCol = iCol;
 
-                        double DBM_MIN_REFERENCE = -120;
-                        double DBM_MAX_REFERENCE = -60;
-
-                        // The threshold is rescaled with the same baseline mapping as the
-                        // readings. This lets it be compared directly with iiRow, so only readings
-                        // at or above the threshold add heat.
-                        double dV_new = ((Settings.CurrentThresholdDBM.Value - bas) * (DBM_MAX_REFERENCE - DBM_MIN_REFERENCE) / (top - bas)) + DBM_MIN_REFERENCE;
-                        //--------------------------------------------
-                        if (iiRow >= dV_new)
-                        {
-                            // This converts display dBm to a row. Example: -90 - (-120) = 30, plus
-                            // the device correction. A nonzero DensityYCorrection can push rows
-                            // outside the grid, and the check below drops those rows.
-                            iRow = iiRow - AMPLITUDE_LOWER + (int)Device.DensityYCorrection;
-
-                            // -1 * AMPLITUDE_UPPER is 60, the same value as ROWS_DENSITY, so this
-                            // keeps iRow a valid row index.
-                            if (iRow >= 0 && iRow < -1 * AMPLITUDE_UPPER)
+                            try
                             {
-                                int iiCol = iCol;
-                                if (iiCol > 0)
-                                {
-                                    iiCol--;
-                                }
+                                // A hit heats five vertically adjacent cells (iRow-2..iRow+2)
+                                // by 8 each, which draws a thick band instead of a one-pixel
+                                // dot.
+                                s_aadDensityMatrix[iRow][iiCol] += 8;
+                            }
+                            catch (Exception ex)
+                            {
+                                string sNo = $"*** ERROR: {ex.Message.ToString()}";
+                                Support.MyException(__FILE__(), __LINE__(), ex.Message);
+                                return false;
+                            }
 
-                                try
+                            try
+                            {
+                                // These bounds keep the offset rows inside the grid. Near the
+                                // top and bottom edges, some neighbours are simply left out.
+                                if (iRow < ROWS_DENSITY - 2)
                                 {
-                                    // A hit heats five vertically adjacent cells (iRow-2..iRow+2)
-                                    // by 8 each, which draws a thick band instead of a one-pixel
-                                    // dot.
-                                    s_aadDensityMatrix[iRow][iiCol] += 8;
+                                    s_aadDensityMatrix[iRow + 2][iiCol] += 8;
                                 }
-                                catch (Exception ex)
-                                {
-                                    string sNo = $"*** ERROR: {ex.Message.ToString()}";
-                                    Support.MyException(__FILE__(), __LINE__(), ex.Message);
-                                    return false;
-                                }
+                            }
+                            catch (Exception ex)
+                            {
+                                string sNo = $"*** ERROR: {ex.Message.ToString()}";
+                                Support.MyException(__FILE__(), __LINE__(), ex.Message);
+                                return false;
+                            }
 
-                                try
+                            try
+                            {
+                                if (iRow < ROWS_DENSITY - 1)
                                 {
-                                    // These bounds keep the offset rows inside the grid. Near the
-                                    // top and bottom edges, some neighbours are simply left out.
-                                    if (iRow < ROWS_DENSITY - 1 - 2)
-                                    {
-                                        s_aadDensityMatrix[iRow + 2][iiCol] += 8;
-                                    }
+                                    s_aadDensityMatrix[iRow + 1][iiCol] += 8;
                                 }
-                                catch (Exception ex)
-                                {
-                                    string sNo = $"*** ERROR: {ex.Message.ToString()}";
-                                    Support.MyException(__FILE__(), __LINE__(), ex.Message);
-                                    return false;
-                                }
+                            }
+                            catch (Exception ex)
+                            {
+                                string sNo = $"*** ERROR: {ex.Message.ToString()}";
+                                Support.MyException(__FILE__(), __LINE__(), ex.Message);
+                                return false;
+                            }
 
-                                try
+                            try
+                            {
+                                if (iRow > 0)
                                 {
-                                    if (iRow < ROWS_DENSITY - 1 - 1)
-                                    {
-                                        s_aadDensityMatrix[iRow + 1][iiCol] += 8;
-                                    }
+                                    s_aadDensityMatrix[iRow - 1][iiCol] += 8;
                                 }
-                                catch (Exception ex)
-                                {
-                                    string sNo = $"*** ERROR: {ex.Message.ToString()}";
-                                    Support.MyException(__FILE__(), __LINE__(), ex.Message);
-                                    return false;
-                                }
+                            }
+                            catch (Exception ex)
+                            {
+                                string sNo = $"*** ERROR: {ex.Message.ToString()}";
+                                Support.MyException(__FILE__(), __LINE__(), ex.Message);
+                                return false;
+                            }
 
-                                try
+                            try
+                            {
+                                if (iRow > 1)
                                 {
-                                    if (iRow > 0)
-                                    {
-                                        s_aadDensityMatrix[iRow - 1][iiCol] += 8;
-                                    }
+                                    s_aadDensityMatrix[iRow - 2][iiCol] += 8;
                                 }
-                                catch (Exception ex)
-                                {
-                                    string sNo = $"*** ERROR: {ex.Message.ToString()}";
-                                    Support.MyException(__FILE__(), __LINE__(), ex.Message);
-                                    return false;
-                                }
-
-                                try
-                                {
-                                    if (iRow > 2)
-                                    {
-                                        s_aadDensityMatrix[iRow - 2][iiCol] += 8;
-                                    }
-                                }
-                                catch (Exception ex)
-                                {
-                                    string sNo = $"*** ERROR: {ex.Message.ToString()}";
-                                    Support.MyException(__FILE__(), __LINE__(), ex.Message);
-                                    return false;
-                                }
+                            }
+                            catch (Exception ex)
+                            {
+                                string sNo = $"*** ERROR: {ex.Message.ToString()}";
+                                Support.MyException(__FILE__(), __LINE__(), ex.Message);
+                                return false;
                             }
                         }
                     }
@@ -647,8 +640,7 @@ namespace FenraLia.Utilities
                     Support.MyException(__FILE__(), __LINE__(), ex.Message);
                     return;
                 }
-                // Only the sweep line is assigned to the chart here.
-                lvChart.Series = new ISeries[] { lines, };
+                lvChart.Series = new ISeries[] { lines, thresholdSeries };
 
             }
             catch (Exception ex)

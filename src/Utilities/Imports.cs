@@ -322,11 +322,6 @@ namespace FenraLia.Utilities
 
             try
             {
-                // The old bands are dropped before the dialog opens, so cancelling the dialog
-                // still leaves no channel bands.
-                Intermod.ChannelBandsList_LowerFreqMHz.Clear();
-                Intermod.ChannelBandsList_UpperFreqMHz.Clear();
-
                 var filter = new FileDialogFilter();
                 filter.Name = "Channel Bands file";
                 filter.Extensions = new List<string> { "csv" };
@@ -344,6 +339,9 @@ namespace FenraLia.Utilities
                 {
                     return;
                 }
+                // The old bands are dropped once a file is chosen; cancelling the dialog keeps them.
+                Intermod.ChannelBandsList_LowerFreqMHz.Clear();
+                Intermod.ChannelBandsList_UpperFreqMHz.Clear();
                 FileInfo? fi = null;
 
                 // Sanity check that the file size is reasonable:
@@ -462,11 +460,6 @@ namespace FenraLia.Utilities
 
             try
             {
-                // The old bands are dropped before the dialog opens, so cancelling the dialog
-                // still leaves no lockout bands.
-                Intermod.LockoutBandsList_LowerFreqMHz.Clear();
-                Intermod.LockoutBandsList_UpperFreqMHz.Clear();
-
                 var filter = new FileDialogFilter();
                 filter.Name = "Lockout Bands file";
                 filter.Extensions = new List<string> { "csv" };
@@ -484,6 +477,9 @@ namespace FenraLia.Utilities
                 {
                     return;
                 }
+                // The old bands are dropped once a file is chosen; cancelling the dialog keeps them.
+                Intermod.LockoutBandsList_LowerFreqMHz.Clear();
+                Intermod.LockoutBandsList_UpperFreqMHz.Clear();
                 FileInfo? fi = null;
 
 

@@ -39,7 +39,7 @@ namespace FenraLia.Utilities
             // With no easing function, each new scan replaces the previous one without an animated
             // transition between updates.
             lvChart.EasingFunction = null;
-            lvChart.Background = new Avalonia.Media.SolidColorBrush(new Avalonia.Media.Color(0, 11, 11, 11));
+            lvChart.Background = new Avalonia.Media.SolidColorBrush(new Avalonia.Media.Color(255, 11, 11, 11));
 
             Axis xAxis = new Axis
             {

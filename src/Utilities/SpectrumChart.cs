@@ -332,53 +332,56 @@ public class SpectrumChart
             LineSeries<ObservablePoint> accumTrace = new LineSeries<ObservablePoint>();
             try
             {
-                // This block reads Scan.GuiSubscans without taking _subscanLock, unlike the block
-                // above.
-                int count3 = Scan.GuiSubscans.Count;
-                if (count3 > 0)
+                // The sub-scans are read under _subscanLock, as in the block above, so the scanning
+                // thread cannot change them between the count and the reads.
+                lock (MyRtlSdr._subscanLock)
                 {
-                    int int_CsaSubs_count = Scan.GuiSubscans[count3 - 1].FrequenciesMHz.Count;
-                    if ((bShowAccumulatingSubscans) && (int_CsaSubs_count > 0))
+                    int count3 = Scan.GuiSubscans.Count;
+                    if (count3 > 0)
                     {
-                        // The sweep marker is only drawn in HiRes or a monitored/smart mode;
-                        // otherwise accumTrace stays an empty series but is still added to the
-                        // layout.
-                        if ((ResolutionMode.HiRes == Settings.CurrentResolutionMode) ||
-                            (ScanMode.MonitoredFreqs == Settings.CurrentScanMode) ||
-                            (ScanMode.MonitoredBands == Settings.CurrentScanMode) ||
-                            (ScanMode.SmartFreqs == Settings.CurrentScanMode))
+                        int int_CsaSubs_count = Scan.GuiSubscans[count3 - 1].FrequenciesMHz.Count;
+                        if ((bShowAccumulatingSubscans) && (int_CsaSubs_count > 0))
                         {
-                            double tempMinY = Subscan.Defaultscale_MinY;
-                            double tempMaxY = Subscan.Defaultscale_MaxY;
-
-                            // The marker spans the same Y range that NewYAxis_WithoutCrosshairs
-                            // picks, so it reaches the full chart height.
-                            if (Subscan.ApplyAutoscaling == true)
+                            // The sweep marker is only drawn in HiRes or a monitored/smart mode;
+                            // otherwise accumTrace stays an empty series but is still added to the
+                            // layout.
+                            if ((ResolutionMode.HiRes == Settings.CurrentResolutionMode) ||
+                                (ScanMode.MonitoredFreqs == Settings.CurrentScanMode) ||
+                                (ScanMode.MonitoredBands == Settings.CurrentScanMode) ||
+                                (ScanMode.SmartFreqs == Settings.CurrentScanMode))
                             {
-                                tempMinY = Subscan.Autoscale_MinY;
-                                tempMaxY = Subscan.Autoscale_MaxY;
+                                double tempMinY = Subscan.Defaultscale_MinY;
+                                double tempMaxY = Subscan.Defaultscale_MaxY;
+
+                                // The marker spans the same Y range that NewYAxis_WithoutCrosshairs
+                                // picks, so it reaches the full chart height.
+                                if (Subscan.ApplyAutoscaling == true)
+                                {
+                                    tempMinY = Subscan.Autoscale_MinY;
+                                    tempMaxY = Subscan.Autoscale_MaxY;
+                                }
+
+                                ObservablePoint[] values5 = new ObservablePoint[2];
+                                // The marker is a two-point segment from the second-to-last to the
+                                // last frequency of the newest sub-scan, running from the bottom to
+                                // the top of the Y range, so it shows where the sweep has reached. If
+                                // that sub-scan holds exactly one frequency, index count - 2 is -1,
+                                // the outer catch logs it and Update returns before Series is changed.
+                                values5[0] = new ObservablePoint(Scan.GuiSubscans[count3 - 1].FrequenciesMHz[int_CsaSubs_count - 2], tempMinY);
+                                values5[1] = new ObservablePoint(Scan.GuiSubscans[count3 - 1].FrequenciesMHz[int_CsaSubs_count - 1], tempMaxY);
+                                accumTrace.Values = values5;
+                                accumTrace.Fill = null;
+                                accumTrace.GeometryFill = null;
+                                accumTrace.GeometryStroke = null;
+                                accumTrace.Stroke = new SolidColorPaint(SKColors.White)
+                                {
+                                    StrokeThickness = 0.5f // cuts this drawing by 50%, plus looks better combined with subscans 3/29/23
+                                };
+                                accumTrace.YToolTipLabelFormatter = delegate (ChartPoint<ObservablePoint, CircleGeometry, LabelGeometry> chartPoint)
+                                {
+                                    return chartPoint.Coordinate.SecondaryValue.ToString("F2") + ", " + chartPoint.Coordinate.PrimaryValue.ToString("F0");
+                                };
                             }
-
-                            ObservablePoint[] values5 = new ObservablePoint[2];
-                            // The marker is a two-point segment from the second-to-last to the
-                            // last frequency of the newest sub-scan, running from the bottom to
-                            // the top of the Y range, so it shows where the sweep has reached. If
-                            // that sub-scan holds exactly one frequency, index count - 2 is -1,
-                            // the outer catch logs it and Update returns before Series is changed.
-                            values5[0] = new ObservablePoint(Scan.GuiSubscans[count3 - 1].FrequenciesMHz[int_CsaSubs_count - 2], tempMinY);
-                            values5[1] = new ObservablePoint(Scan.GuiSubscans[count3 - 1].FrequenciesMHz[int_CsaSubs_count - 1], tempMaxY);
-                            accumTrace.Values = values5;
-                            accumTrace.Fill = null;
-                            accumTrace.GeometryFill = null;
-                            accumTrace.GeometryStroke = null;
-                            accumTrace.Stroke = new SolidColorPaint(SKColors.White)
-                            {
-                                StrokeThickness = 0.5f // cuts this drawing by 50%, plus looks better combined with subscans 3/29/23
-                            };
-                            accumTrace.YToolTipLabelFormatter = delegate (ChartPoint<ObservablePoint, CircleGeometry, LabelGeometry> chartPoint)
-                            {
-                                return chartPoint.Coordinate.SecondaryValue.ToString("F2") + ", " + chartPoint.Coordinate.PrimaryValue.ToString("F0");
-                            };
                         }
                     }
                 }

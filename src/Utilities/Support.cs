@@ -798,11 +798,11 @@ public class Support
   {
     var nFilename = strFilename.Length;
     var nExtension = strExtension.Length;
-    // Matches the extension anywhere in the name, not only at the end, so "a.log.bak" with ".log"
-    // is returned unchanged.
-    if (strFilename.Contains(strExtension))
+    // Matches the extension at the end of the name only, so "a.log.bak" with ".log" becomes
+    // "a.log.bak.log".
+    if (strFilename.EndsWith(strExtension))
     {
-      if (strFilename.Contains(strExtension))
+      if (strFilename.EndsWith(strExtension))
       {
         return strFilename;
       }
@@ -815,7 +815,7 @@ public class Support
   {
     try
     {
-      var ping = new Ping();
+      using var ping = new Ping();
       var host = "8.8.8.8";
       var buffer = new byte[32];
       var timeout = 1000;

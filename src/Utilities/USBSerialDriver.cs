@@ -42,15 +42,15 @@ namespace FenraLia.Utilities
 
                     // This key is opened but not used in this method; the port comes from the
                     // SERIALCOMM device map below.
-                    var regUsbSixPortAdapter = Registry.LocalMachine.OpenSubKey(strSubRegKey, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.QueryValues | RegistryRights.EnumerateSubKeys);
+                    using var regUsbSixPortAdapter = Registry.LocalMachine.OpenSubKey(strSubRegKey, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.QueryValues | RegistryRights.EnumerateSubKeys);
 
                     const string strSubRegKey2 = @"HARDWARE\DEVICEMAP";
-                    RegistryKey? regDeviceMap = Registry.LocalMachine.OpenSubKey(strSubRegKey2, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.QueryValues | RegistryRights.EnumerateSubKeys);
+                    using RegistryKey? regDeviceMap = Registry.LocalMachine.OpenSubKey(strSubRegKey2, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.QueryValues | RegistryRights.EnumerateSubKeys);
                     if (regDeviceMap == null)
                     {
                         return (false);
                     }
-                    RegistryKey? regSerialComm = regDeviceMap.OpenSubKey("SERIALCOMM", RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.QueryValues | RegistryRights.EnumerateSubKeys);
+                    using RegistryKey? regSerialComm = regDeviceMap.OpenSubKey("SERIALCOMM", RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.QueryValues | RegistryRights.EnumerateSubKeys);
                     if (regSerialComm == null)
                     {
                         return (false);
@@ -153,7 +153,7 @@ namespace FenraLia.Utilities
                 {
                     const string strSubRegKey = @"SYSTEM\CurrentControlSet\Enum\USB\VID_10C4&PID_EA60";
 
-                    var regUsbSixPortAdapter = Registry.LocalMachine.OpenSubKey(strSubRegKey, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.QueryValues | RegistryRights.EnumerateSubKeys);
+                    using var regUsbSixPortAdapter = Registry.LocalMachine.OpenSubKey(strSubRegKey, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.QueryValues | RegistryRights.EnumerateSubKeys);
                     if (regUsbSixPortAdapter == null)
                     {
                         return (false);
@@ -165,13 +165,13 @@ namespace FenraLia.Utilities
                     {
                         try
                         {
-                            var value = regUsbSixPortAdapter.OpenSubKey(subKeyName, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.QueryValues | RegistryRights.EnumerateSubKeys);
+                            using var value = regUsbSixPortAdapter.OpenSubKey(subKeyName, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.QueryValues | RegistryRights.EnumerateSubKeys);
                             if (value != null)
                             {
                                 var portNameObject = value.GetValue("FriendlyName");
                                 if (portNameObject != null)
                                 {
-                                    var subKey = value.OpenSubKey("Device Parameters", RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.QueryValues);
+                                    using var subKey = value.OpenSubKey("Device Parameters", RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.QueryValues);
                                     if (subKey != null)
                                     {
                                         // Throws if Device Parameters has no PortName value; the

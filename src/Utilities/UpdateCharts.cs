@@ -546,10 +546,9 @@ namespace FenraLia.Utilities
                         if (ArrayList[k].FoundIt)
                         {
                             var max = -9999;
-                            // The stop index is exclusive. If the stop maps to a lower index than
-                            // the start, or to the same one, the loop does not run and the
-                            // amplitude becomes -9999.
-                            for (var i = ArrayList[k].idxStart; i < ArrayList[k].idxStop; i++)
+                            // The stop index is inclusive, so a band whose edges map to one point
+                            // reads that point. Only a stop below the start leaves -9999.
+                            for (var i = ArrayList[k].idxStart; i <= ArrayList[k].idxStop; i++)
                             {
                                 if (Chart.GuiTraceAmplitudesDBM[i] > max)
                                 {

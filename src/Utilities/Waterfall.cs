@@ -83,7 +83,7 @@ namespace FenraLia.Utilities
                 lvChart.XAxes = new List<Axis> { xAxis };
                 lvChart.YAxes = new List<Axis> { yAxis };
 
-                UpdateHeatmap(lvChart, iNCOLS);
+                if (!UpdateHeatmap(lvChart, iNCOLS)) return (false);
 
             }
             catch (Exception ex)
@@ -97,7 +97,7 @@ namespace FenraLia.Utilities
 
             // The row width comes from the condensed averaged list, which may differ from the
             // width set in ResetMatrix. UpdateHeatmap reads that many columns from every stored
-            // row, so a narrower old row throws there.
+            // row, and a narrower old row shows the default scale minimum past its end.
             int iNCOLS = Chart.listAmplitudesDBM_CondensedAveraged.Count;
             // With no averaged trace yet, nothing is added, so the history keeps the rows it
             // already has.
@@ -116,13 +116,6 @@ namespace FenraLia.Utilities
                     }
                     catch (Exception ex)
                     { Support.MyException(Support.__FILE__(), Support.__LINE__(), ex.Message); return false; }
-                    if (i < iNCOLS - 1)
-                    {
-                        // Every column except the last takes its neighbour's value, so the row is
-                        // shifted one place left and the final column repeats its own reading.
-                        baseline = Chart.listAmplitudesDBM_CondensedAveraged[i + 1];
-                    }
-
                     // Readings below the default scale minimum are raised to that minimum before
                     // scaling, so they share the same colour as the cells that ResetMatrix fills.
                     if (baseline < Subscan.Defaultscale_MinY)
@@ -159,7 +152,7 @@ namespace FenraLia.Utilities
                     return false;
                 }
 
-                UpdateHeatmap(lvChart, iNCOLS);
+                if (!UpdateHeatmap(lvChart, iNCOLS)) return (false);
 
             }
             catch (Exception ex)
@@ -212,7 +205,7 @@ namespace FenraLia.Utilities
                         iROW = y;
                         // The stored colour value is truncated to an integer weight, and row 0
                         // (the newest sweep) is placed at Y = 0.
-                        avg = (int)s_aadMaxMatrix[y][x];
+                        avg = (int)(x < s_aadMaxMatrix[y].Count ? s_aadMaxMatrix[y][x] : Subscan.Defaultscale_MinY);
                         values[n++] = new WeightedPoint(iCOL, iROW, avg);
                     }
 

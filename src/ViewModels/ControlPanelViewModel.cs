@@ -330,18 +330,8 @@ public class ControlPanelViewModel : INotifyPropertyChanged
                     return;
                 }
 
-                // Pad the selection by 2 MHz on each side, so selections at 100 and 105 MHz scan
-                // 98 to 107 MHz. With nothing selected, min stays 99999 and max stays -1, giving
-                // 99997 and 1. The ctr check below stops that case before the scanner is set up.
-                Settings.MonitoredStartFreqMHz = min - 2;
-                Settings.MonitoredStopFreqMHz = max + 2;
-
-                Settings.CurrentStartFreqMHz = Settings.MonitoredStartFreqMHz;
-                Settings.CurrentStopFreqMHz = Settings.MonitoredStopFreqMHz;
-                Settings.CurrentThresholdDBM = ThresholdDbm;
-
-                //---
-
+                // With nothing selected, min stays 99999 and max stays -1, so this check comes
+                // before the settings take the padded range.
                 if (ctr == 0)
                 {
                     var msg1 = "Please select one or more monitored frequencies.";
@@ -350,6 +340,17 @@ public class ControlPanelViewModel : INotifyPropertyChanged
                     startStopToggleButton.IsChecked = false;
                     return;
                 }
+
+                // Pad the selection by 2 MHz on each side, so selections at 100 and 105 MHz scan
+                // 98 to 107 MHz.
+                Settings.MonitoredStartFreqMHz = min - 2;
+                Settings.MonitoredStopFreqMHz = max + 2;
+
+                Settings.CurrentStartFreqMHz = Settings.MonitoredStartFreqMHz;
+                Settings.CurrentStopFreqMHz = Settings.MonitoredStopFreqMHz;
+                Settings.CurrentThresholdDBM = ThresholdDbm;
+
+                //---
 
                 // For frequencies this cannot hold after padding, since max is never below min.
                 // For bands it holds only when the highest stop lies at least 4 MHz below the

@@ -348,19 +348,19 @@ namespace FenraLia.ViewModels
             // here.
             if (OSPlatform.Windows == AppData.OurOperatingSystemType)
             {
-                Process p = Process.Start("notepad.exe", sLogFilename);
+                using Process p = Process.Start("notepad.exe", sLogFilename);
             }
             else if (OSPlatform.OSX == AppData.OurOperatingSystemType)
             {
                 // https://stackoverflow.com/questions/506935/how-to-open-a-text-file-from-c-sharp
                 //
-                var app = new Process
+                using var app = new Process
                 {
                     StartInfo = new ProcessStartInfo
                     {
                         FileName = "open",
                         Arguments = "-a TextEdit \"" + sLogFilename + "\"",
-                        RedirectStandardOutput = true,
+                        RedirectStandardOutput = false,
                         UseShellExecute = false,
                         CreateNoWindow = true,
                         WindowStyle = ProcessWindowStyle.Hidden,
@@ -369,8 +369,8 @@ namespace FenraLia.ViewModels
 
                 // The path is quoted inside Arguments so that a path with spaces stays one
                 // argument.
-                var p = Process.Start(app.StartInfo);
-                if (p != null) p.WaitForExit( );
+                using var p = Process.Start(app.StartInfo);
+                if (p != null) await p.WaitForExitAsync( );
             }
         }//ViewLogFile
 
@@ -511,11 +511,6 @@ namespace FenraLia.ViewModels
             string strFilePathname = "";
             try
             {
-                // The previous reference is cleared before the dialog opens, so cancelling the
-                // dialog leaves no reference points loaded.
-                Chart.ReferenceFrequenciesMHz.Clear();
-                Chart.ReferenceTraceAmplitudesDBM.Clear();
-
                 var filters = new FileDialogFilter();
                 filters.Name = "Reference Trace file";
                 filters.Extensions = new List<string>() { "csv" };
@@ -527,8 +522,13 @@ namespace FenraLia.ViewModels
                 dlg.Filters = new List<FileDialogFilter>() { filters };
 
                 string [] result = await dlg.ShowAsync(AppData.m_MainWindow);
-                // Nothing further happens on cancel or an empty selection.
+                // Nothing further happens on cancel or an empty selection, so the loaded reference
+                // stays.
                 if ((result == null) || (result.Length == 0)) return;
+
+                // The previous reference is cleared once a file is chosen.
+                Chart.ReferenceFrequenciesMHz.Clear();
+                Chart.ReferenceTraceAmplitudesDBM.Clear();
 
                 strFilePathname = result[0];
 

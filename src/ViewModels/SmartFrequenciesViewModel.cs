@@ -114,17 +114,21 @@ public class SmartFrequenciesViewModel : INotifyPropertyChanged
                  ; x++)
             {
                 Stringency stringencyType = Support.GetStringency(Monitored.MonitoredFreqsMHz[x].ToString());
-                // Light green is the colour for any stringency not matched below.
+                // Light green is the colour for any stringency not matched below. A stringency whose
+                // box is unchecked adds no row.
                 var foreColor = (ImmutableSolidColorBrush)Brushes.LightGreen;
                 switch (stringencyType)
                 {
                     case Stringency.Strictest:
+                        if (!bIsStrictestChecked) continue;
                         foreColor = (ImmutableSolidColorBrush)Brushes.Orange;
                         break;
                     case Stringency.Moderate:
+                        if (!bIsModerateChecked) continue;
                         foreColor = (ImmutableSolidColorBrush)Brushes.DodgerBlue;
                         break;
                     case Stringency.Lenient:
+                        if (!bIsLenientChecked) continue;
                         foreColor = (ImmutableSolidColorBrush)Brushes.LightGreen;
                         break;
                 }

@@ -29,7 +29,7 @@ public class SplashScreenViewModel : INotifyPropertyChanged
 
     public void Cancel()
     {
-        _splashMessage = "Cancelling...";
+        SplashMessage = "Cancelling...";
         _cts.Cancel();
     }
 

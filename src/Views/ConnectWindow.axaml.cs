@@ -38,8 +38,10 @@ public class ConnectWindow : Window
 
         if(isWindows == true)
             txtSN.Text = $"Device S/N: {strSN} (Windows)"; 
-        else
+        else if(isMacOS == true)
             txtSN.Text = $"Device S/N: {strSN} (MacOS)";
+        else
+            txtSN.Text = $"Device S/N: {strSN} (Linux)";
 
         /*
          * Provide tips for sorting out connection issues

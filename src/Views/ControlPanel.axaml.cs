@@ -231,8 +231,9 @@ namespace FenraLia.Views
                 }
 
                 _numThreshold.IsEnabled = true;
+                _numThreshold.BorderBrush = Brushes.White;
                 _numBaseline.IsEnabled = true;
-                _numStartFreq.BorderBrush = Brushes.White;
+                _numBaseline.BorderBrush = Brushes.White;
                 _chkGenLock.Foreground = Brushes.White;
                 _chkGenLock.IsHitTestVisible = true;
 
@@ -443,8 +444,9 @@ namespace FenraLia.Views
         public void OnGenerateAndDisplayFrequencySet ( bool bShuffleCandidates = false )
         {
             // The return value is not checked, so the message below is built from smartImdFreeTxs
-            // as it stands, which may still be the previous set.
+            // as it stands, which may still be the previous set; with no set yet nothing is shown.
             OnGenerateFrequencySet ( bShuffleCandidates );
+            if ( smartImdFreeTxs == null ) return;
             
             string? strMessage = "";
             ComposeFrequencySetMessage ( out strMessage );

@@ -41,8 +41,8 @@ namespace FenraLia.Views
                     
                     try
                     {
-                        // If COM1 is absent or in use, the window still closes with status 0, as
-                        // on success.
+                        // If COM1 is absent or in use, the window closes with status 0, as on
+                        // cancel; a sent test byte gives 1.
                         serialPort.Open();
                     }
                     catch (Exception ex)
@@ -54,7 +54,7 @@ namespace FenraLia.Views
                     
                     serialPort.Write("A");
                     serialPort.Close();
-                    AppData.SerialStatus = 0;
+                    AppData.SerialStatus = 1;
                     Close();
                     break;
                 case "BtnCancel":

@@ -17,7 +17,7 @@ public partial class SplashScreen : Window
         // Load the .ico file as a WindowIcon
         var uri = new Uri("avares://IntermodAnalyzer/Assets/" + "icon.ico");
         // The icon must be embedded under Assets in the IntermodAnalyzer assembly, or Open throws.
-        var iconStream = Avalonia.Platform.AssetLoader.Open(uri);
+        using var iconStream = Avalonia.Platform.AssetLoader.Open(uri);
         this.Icon = new WindowIcon(iconStream);
         this.Title = Strings.SPLASHSCREEN_Title + " " + Assembly.GetEntryAssembly()?.GetName().Version;
 

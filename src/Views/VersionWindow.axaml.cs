@@ -11,6 +11,7 @@ using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
 using Avalonia.Media;
+using Avalonia.Threading;
 using MessageBox.Avalonia;
 using MessageBox.Avalonia.Enums;
 using FenraLia.Models;
@@ -77,7 +78,7 @@ namespace FenraLia.Views
                         // on the UI thread, which the control updates below need.
                         await Task.Delay(3000).ConfigureAwait(true);
                         var _latestversion = await CheckLatestVersion();
-                        if (_latestversion != null)
+                        if (!string.IsNullOrEmpty(_latestversion))
                         {
                             _txtLatest.Text = _latestversion;
                         }
@@ -155,7 +156,8 @@ namespace FenraLia.Views
                     {
                         var msg = $"ERROR: File:{S3Utils.__FILE__()}, Line{S3Utils.__LINE__()}, Message: {ex.Message}\n\nNot accessible due to invalid file permissions...";
                         Logger.Append(msg);
-                        MessageBoxManager.GetMessageBoxStandardWindow("VERSION ERROR", msg, ButtonEnum.Ok, MessageBox.Avalonia.Enums.Icon.None, WindowStartupLocation.CenterScreen).ShowDialog(AppData.m_MainWindow);
+                        // The task runs off the UI thread, so the dialog is created on it.
+                        Dispatcher.UIThread.Post(() => MessageBoxManager.GetMessageBoxStandardWindow("VERSION ERROR", msg, ButtonEnum.Ok, MessageBox.Avalonia.Enums.Icon.None, WindowStartupLocation.CenterScreen).ShowDialog(AppData.m_MainWindow));
                         return null;
                     }
                 }).ConfigureAwait(true);
