@@ -125,6 +125,14 @@ public class FrequencySetTests
         Assert.False(generated);
         Assert.Contains("The frequency set is locked", Answer("INTERMOD ERROR"));
 
+        // A panel that has no set yet only shows the refusal.
+        ControlPanel fresh = new ControlPanel();
+        MainViewModel._ourControlPanel = panel;
+        Settings.IsGenLockChecked = true;
+        fresh.OnGenerateAndDisplayFrequencySet();
+        Settings.IsGenLockChecked = false;
+        Assert.Contains("The frequency set is locked", Answer("INTERMOD ERROR"));
+
         Intermod.ChannelBandsList_LowerFreqMHz.Add(480); Intermod.ChannelBandsList_UpperFreqMHz.Add(481);
         Intermod.LockoutBandsList_LowerFreqMHz.Add(479); Intermod.LockoutBandsList_UpperFreqMHz.Add(482);
         generated = panel.OnGenerateFrequencySet();
@@ -155,6 +163,14 @@ public class FrequencySetTests
 
         Click(AppData.m_MainWindow, "btnShowLockoutBands");
         Answer("[0] 475.000-476.000 MHz");
+
+        // A cancelled import keeps the bands.
+        MainViewModel.OurMainViewModel.ImportChannelBands();
+        PickFile(null);
+        MainViewModel.OurMainViewModel.ImportLockoutBands();
+        PickFile(null);
+        Assert.Equal(2, Intermod.ChannelBandsList_LowerFreqMHz.Count);
+        Assert.Single(Intermod.LockoutBandsList_LowerFreqMHz);
 
         MainViewModel.OurMainViewModel.ImportLockoutBands();
         PickFile(broken);

@@ -4,7 +4,11 @@ using Avalonia.Headless.XUnit;
 using FenraLia.Models;
 using FenraLia.RTLSDRUtils;
 using FenraLia.ViewModels;
+using FenraLia.Utilities;
 using FenraLia.Views;
+using LiveChartsCore.Defaults;
+using LiveChartsCore.SkiaSharpView;
+using LiveChartsCore.SkiaSharpView.Avalonia;
 using Xunit;
 using static IntermodAnalyzer.Tests.TestApp;
 using Chart = FenraLia.Models.Chart;
@@ -92,6 +96,100 @@ public class ScanEngineTests
         Assert.Equal(6, Chart.Count_CompletedTraces);
         Assert.Empty(Scan.GuiSubscans);
         Assert.True(Subscan.Subscans_Have_Completed);
+    }
+
+    [Fact]
+    public void Condensed_frequencies_are_padded_on_the_raster_past_the_trace_end()
+    {
+        List<double> frequencies = Enumerable.Range(0, 250).Select(i => 470 + i * 0.025).ToList();
+        List<double> condensed = DataCondensor.CreateCondensedList(frequencies, MyRtlSdr.CONDENSED_SIZE_LORES, ListDataType.FreqMHz);
+        Assert.Equal(Enumerable.Range(0, MyRtlSdr.CONDENSED_SIZE_LORES).Select(k => 470 + k * 0.075), condensed, (a, b) => Math.Abs(a - b) < 1e-6);
+    }
+
+    [Fact]
+    public void Table_rows_take_the_peak_near_their_own_frequency_and_none_outside_the_trace()
+    {
+        ResetTraces();
+        AppData.IsPermittedToScan = true;
+        Sweep(-50, carrier: true);
+        AppData.IsPermittedToScan = false;
+        var lists = new[] { Monitored.MonitoredFreqsMHz, Monitored.StrictestFreqsMHz, Monitored.ModerateFreqsMHz, Monitored.LenientFreqsMHz };
+        List<double>[] saved = lists.Select(l => l.ToList()).ToArray();
+        try
+        {
+            foreach (var list in lists) list.Clear();
+            Monitored.MonitoredFreqsMHz.AddRange(new[] { 470.5, 471.0, 480.0 });
+            Monitored.StrictestFreqsMHz.Add(470.5);
+            Monitored.ModerateFreqsMHz.Add(471.0);
+            Monitored.LenientFreqsMHz.Add(480.0);
+
+            var rows = Monitored.CreateTableData(false, true, true);
+            Assert.Equal(new[] { "471", "480" }, rows.Select(r => r.MonitoredFreqMHz));
+            Assert.Equal(-20, rows[0].MonitoredAmplitudeDBM);
+            Assert.Equal(-9999, rows[1].MonitoredAmplitudeDBM);
+        }
+        finally
+        {
+            for (int k = 0; k < lists.Length; k++) { lists[k].Clear(); lists[k].AddRange(saved[k]); }
+        }
+    }
+
+    static List<WeightedPoint> HeatPoints(CartesianChart chart) => ((HeatSeries<WeightedPoint>)chart.Series.Single()).Values.Cast<WeightedPoint>().ToList();
+
+    [AvaloniaFact]
+    public void Waterfall_rows_keep_each_column_own_reading_and_take_a_wider_width()
+    {
+        (Settings.CurrentBaselineDB, Settings.CurrentThresholdDBM) = (-50, -30);
+        CartesianChart chart = new CartesianChart();
+        Waterfall.Prep(chart);
+        Chart.AveragedTraceAmplitudesDBM = Enumerable.Repeat(-50.0, 600).ToList();
+        Chart.listAmplitudesDBM_CondensedAveraged = Enumerable.Repeat(-50.0, 150).ToList();
+        Chart.listAmplitudesDBM_CondensedAveraged[10] = -20;
+
+        Assert.True(Waterfall.Show(chart));
+        List<WeightedPoint> points = HeatPoints(chart);
+        Assert.Equal(150 * 200, points.Count);
+        Assert.Equal(10, points.Where(p => p.Y == 0).MaxBy(p => p.Weight).X);
+    }
+
+    [AvaloniaFact]
+    public void Density_hit_heats_five_rows_of_its_own_column_once()
+    {
+        (Settings.CurrentBaselineDB, Settings.CurrentThresholdDBM) = (-50, -30);
+        CartesianChart chart = new CartesianChart();
+        DensityChart.PrepDensityMap(chart);
+        DensityChart.Counter_DensityUpdates = 1;
+        Chart.AveragedTraceAmplitudesDBM = Enumerable.Repeat(-50.0, 400).ToList();
+        Chart.listAmplitudesDBM_CondensedAveraged = Enumerable.Repeat(-50.0, MyRtlSdr.CONDENSED_SIZE_LORES).ToList();
+        Chart.listAmplitudesDBM_CondensedAveraged[10] = -25;
+
+        Assert.True(DensityChart.ShowDensityMap(chart));
+        // -25 dBm lies 25 dB above the baseline: row 30 of 60.
+        Assert.Equal(new[] { (10.0, 28.0, 8.0), (10, 29, 8), (10, 30, 8), (10, 31, 8), (10, 32, 8) },
+            HeatPoints(chart).Where(p => p.Weight > 0).Select(p => ((double)p.X, (double)p.Y, (double)p.Weight)).OrderBy(p => p.Item2));
+    }
+
+    [AvaloniaFact]
+    public void Narrow_monitored_band_reads_the_level_of_its_trace_point()
+    {
+        Start();
+        ResetTraces();
+        AppData.IsPermittedToScan = true;
+        Sweep(-50, carrier: true);
+        AppData.IsPermittedToScan = false;
+        MonitoredBand band = MonitoredBandsViewModel.MonitoredBands[0];
+        (double start, double stop) = (band.StartFrequencyMhz, band.StopFrequencyMhz);
+        (band.StartFrequencyMhz, band.StopFrequencyMhz, band.IsSelected) = (471.025, 471.025, true);
+        try
+        {
+            Wait(UpdateCharts.PlotMonitoredBands(true));
+            Assert.Equal(-20, band.AmplitudeDbm);
+        }
+        finally
+        {
+            (band.StartFrequencyMhz, band.StopFrequencyMhz, band.IsSelected) = (start, stop, false);
+            band.ResetAmplitudes();
+        }
     }
 
     [AvaloniaFact]

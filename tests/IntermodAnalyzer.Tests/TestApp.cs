@@ -107,12 +107,13 @@ public static class TestApp
         return all;
     }
 
-    /// <summary>Picks the file in the file dialog that is open (Avalonia's own, as on a plain X11 desktop).</summary>
+    /// <summary>Picks the file in the file dialog that is open (Avalonia's own, as on a plain X11 desktop); null cancels it.</summary>
     public static void PickFile(string path)
     {
         ManagedFileChooserViewModel chooser = null;
         Assert.True(Pump(() => (chooser = s_windows.Where(w => w.IsVisible).Select(w => (w.Content as StyledElement)?.DataContext)
             .OfType<ManagedFileChooserViewModel>().FirstOrDefault()) != null), "no file dialog");
+        if (path == null) { chooser.Cancel(); Dispatcher.UIThread.RunJobs(); return; }
         chooser.Navigate(Path.GetDirectoryName(path), null);
         chooser.FileName = Path.GetFileName(path);
         Pump(() => chooser.Items.Any(i => i.Path == path), 2000);
