@@ -352,116 +352,116 @@ namespace FenraLia.Utilities
                 //--------------------------------------------
                 for (iCol = 0; iCol < COLS_DENSITY; iCol++)
                 {
-                    //--------------------------------------------
-                    int iiRow = (int)area[iCol];
+                        //--------------------------------------------
+                        int iiRow = (int)area[iCol];
 
-                    if (iiRow < AMPLITUDE_LOWER)
-                    {
-                        iiRow = AMPLITUDE_LOWER;
-                    }
-                    else if (iiRow > AMPLITUDE_UPPER)
-                    {
-                        iiRow = AMPLITUDE_UPPER;
-                    }
-                    //--------------------------------------------
-                    double bas = (double)Settings.CurrentBaselineDB;
-                    double top = (bas + 50)
-                        ;
-
-                    double DBM_MIN_REFERENCE = -120;
-                    double DBM_MAX_REFERENCE = -60;
-
-                    // The threshold is rescaled with the same baseline mapping as the
-                    // readings. This lets it be compared directly with iiRow, so only readings
-                    // at or above the threshold add heat.
-                    double dV_new = ((Settings.CurrentThresholdDBM.Value - bas) * (DBM_MAX_REFERENCE - DBM_MIN_REFERENCE) / (top - bas)) + DBM_MIN_REFERENCE;
-                    //--------------------------------------------
-                    if (iiRow >= dV_new)
-                    {
-                        // This converts display dBm to a row. Example: -90 - (-120) = 30, plus
-                        // the device correction. A nonzero DensityYCorrection can push rows
-                        // outside the grid, and the check below drops those rows.
-                        iRow = iiRow - AMPLITUDE_LOWER + (int)Device.DensityYCorrection;
-
-                        // -1 * AMPLITUDE_UPPER is 60, the same value as ROWS_DENSITY, so this
-                        // keeps iRow a valid row index.
-                        if (iRow >= 0 && iRow < -1 * AMPLITUDE_UPPER)
+                        if (iiRow < AMPLITUDE_LOWER)
                         {
-                            int iiCol = iCol;
+                            iiRow = AMPLITUDE_LOWER;
+                        }
+                        else if (iiRow > AMPLITUDE_UPPER)
+                        {
+                            iiRow = AMPLITUDE_UPPER;
+                        }
+                        //--------------------------------------------
+                        double bas = (double)Settings.CurrentBaselineDB;
+                        double top = (bas + 50)
+                            ;
 
-                            try
-                            {
-                                // A hit heats five vertically adjacent cells (iRow-2..iRow+2)
-                                // by 8 each, which draws a thick band instead of a one-pixel
-                                // dot.
-                                s_aadDensityMatrix[iRow][iiCol] += 8;
-                            }
-                            catch (Exception ex)
-                            {
-                                string sNo = $"*** ERROR: {ex.Message.ToString()}";
-                                Support.MyException(__FILE__(), __LINE__(), ex.Message);
-                                return false;
-                            }
+                        double DBM_MIN_REFERENCE = -120;
+                        double DBM_MAX_REFERENCE = -60;
 
-                            try
+                        // The threshold is rescaled with the same baseline mapping as the
+                        // readings. This lets it be compared directly with iiRow, so only readings
+                        // at or above the threshold add heat.
+                        double dV_new = ((Settings.CurrentThresholdDBM.Value - bas) * (DBM_MAX_REFERENCE - DBM_MIN_REFERENCE) / (top - bas)) + DBM_MIN_REFERENCE;
+                        //--------------------------------------------
+                        if (iiRow >= dV_new)
+                        {
+                            // This converts display dBm to a row. Example: -90 - (-120) = 30, plus
+                            // the device correction. A nonzero DensityYCorrection can push rows
+                            // outside the grid, and the check below drops those rows.
+                            iRow = iiRow - AMPLITUDE_LOWER + (int)Device.DensityYCorrection;
+
+                            // -1 * AMPLITUDE_UPPER is 60, the same value as ROWS_DENSITY, so this
+                            // keeps iRow a valid row index.
+                            if (iRow >= 0 && iRow < -1 * AMPLITUDE_UPPER)
                             {
-                                // These bounds keep the offset rows inside the grid. Near the
-                                // top and bottom edges, some neighbours are simply left out.
-                                if (iRow < ROWS_DENSITY - 2)
+                                int iiCol = iCol;
+
+                                try
                                 {
-                                    s_aadDensityMatrix[iRow + 2][iiCol] += 8;
+                                    // A hit heats five vertically adjacent cells (iRow-2..iRow+2)
+                                    // by 8 each, which draws a thick band instead of a one-pixel
+                                    // dot.
+                                    s_aadDensityMatrix[iRow][iiCol] += 8;
                                 }
-                            }
-                            catch (Exception ex)
-                            {
-                                string sNo = $"*** ERROR: {ex.Message.ToString()}";
-                                Support.MyException(__FILE__(), __LINE__(), ex.Message);
-                                return false;
-                            }
-
-                            try
-                            {
-                                if (iRow < ROWS_DENSITY - 1)
+                                catch (Exception ex)
                                 {
-                                    s_aadDensityMatrix[iRow + 1][iiCol] += 8;
+                                    string sNo = $"*** ERROR: {ex.Message.ToString()}";
+                                    Support.MyException(__FILE__(), __LINE__(), ex.Message);
+                                    return false;
                                 }
-                            }
-                            catch (Exception ex)
-                            {
-                                string sNo = $"*** ERROR: {ex.Message.ToString()}";
-                                Support.MyException(__FILE__(), __LINE__(), ex.Message);
-                                return false;
-                            }
 
-                            try
-                            {
-                                if (iRow > 0)
+                                try
                                 {
-                                    s_aadDensityMatrix[iRow - 1][iiCol] += 8;
+                                    // These bounds keep the offset rows inside the grid. Near the
+                                    // top and bottom edges, some neighbours are simply left out.
+                                    if (iRow < ROWS_DENSITY - 2)
+                                    {
+                                        s_aadDensityMatrix[iRow + 2][iiCol] += 8;
+                                    }
                                 }
-                            }
-                            catch (Exception ex)
-                            {
-                                string sNo = $"*** ERROR: {ex.Message.ToString()}";
-                                Support.MyException(__FILE__(), __LINE__(), ex.Message);
-                                return false;
-                            }
+                                catch (Exception ex)
+                                {
+                                    string sNo = $"*** ERROR: {ex.Message.ToString()}";
+                                    Support.MyException(__FILE__(), __LINE__(), ex.Message);
+                                    return false;
+                                }
 
-                            try
-                            {
-                                if (iRow > 1)
+                                try
                                 {
-                                    s_aadDensityMatrix[iRow - 2][iiCol] += 8;
+                                    if (iRow < ROWS_DENSITY - 1)
+                                    {
+                                        s_aadDensityMatrix[iRow + 1][iiCol] += 8;
+                                    }
                                 }
-                            }
-                            catch (Exception ex)
-                            {
-                                string sNo = $"*** ERROR: {ex.Message.ToString()}";
-                                Support.MyException(__FILE__(), __LINE__(), ex.Message);
-                                return false;
+                                catch (Exception ex)
+                                {
+                                    string sNo = $"*** ERROR: {ex.Message.ToString()}";
+                                    Support.MyException(__FILE__(), __LINE__(), ex.Message);
+                                    return false;
+                                }
+
+                                try
+                                {
+                                    if (iRow > 0)
+                                    {
+                                        s_aadDensityMatrix[iRow - 1][iiCol] += 8;
+                                    }
+                                }
+                                catch (Exception ex)
+                                {
+                                    string sNo = $"*** ERROR: {ex.Message.ToString()}";
+                                    Support.MyException(__FILE__(), __LINE__(), ex.Message);
+                                    return false;
+                                }
+
+                                try
+                                {
+                                    if (iRow > 1)
+                                    {
+                                        s_aadDensityMatrix[iRow - 2][iiCol] += 8;
+                                    }
+                                }
+                                catch (Exception ex)
+                                {
+                                    string sNo = $"*** ERROR: {ex.Message.ToString()}";
+                                    Support.MyException(__FILE__(), __LINE__(), ex.Message);
+                                    return false;
+                                }
                             }
                         }
-                    }
                 }
                 // The chart is redrawn only after both the decay pass and the new hits have been
                 // applied to the grid.
